@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using Zalvetor.Common.Interfaces;
+using Zalvetor.Common.UI.Utils;
+
+namespace Zalvetor.Common.UI.Services.Selection
+{
+    public class SelectionManager : ISelectionManager
+    {
+        private HashSet<object> _Selection = new HashSet<object>();
+
+        public void Add(object obj, ESelectionMode mode)
+        {
+            // NEW replaces the selection; any other mode adds to it.
+            if (mode == ESelectionMode.NEW)
+                _Selection.Clear();
+            _Selection.Add(obj);
+            // Publishes the live set, not a copy. Re-adding an object already selected still
+            // publishes.
+            InfraEvents.SelectionChangedEvent.Publish(new SelectionChangedEventDescription(_Selection));
+        }
+
+        public void AddRange(IEnumerable<object> objs, ESelectionMode mode)
+        {
+            // A null sequence leaves the selection unchanged and publishes nothing.
+            if(objs == null)
+                return;
+            if (mode == ESelectionMode.NEW)
+                _Selection.Clear();
+            foreach (object o in objs)
+                _Selection.Add(o);
+            InfraEvents.SelectionChangedEvent.Publish(new SelectionChangedEventDescription(_Selection));
+        }
+
+        public IEnumerable<object> Selection
+        {
+            get { return _Selection; }
+        }
+
+
+        public void ClearSelection()
+        {
+            // Publishes no SelectionChangedEvent.
+            _Selection.Clear();
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using Zalvetor.Common.Utils.WPF.MVVM;
+using Zalvetor.PhoneFilter.Data.Definition;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Zalvetor.PhoneFilter.GalleryItemsEditor.ViewModels
+{
+   public class GroupVM : BaseVM
+   {
+      public GroupVM(QuestionGroup g)
+      {
+         Group = g;
+
+         // Only gallery questions are wrapped; other question types in the group are skipped.
+         Items = g.OfType<GalleryQuestion>().Select(i => new QuestionVM(i)).ToList();
+      }
+
+      public QuestionGroup Group { get; set; }
+
+      public IEnumerable<QuestionVM> Items { get; private set; }
+
+      public string Name
+      {
+         get
+         {
+            return Group.Name;
+         }
+      }
+   }
+}
