@@ -186,7 +186,7 @@ namespace Common.Resources
         /// <param name="args">Parameters.</param>
         public static string GetString(string resourceKey, params object[] args)
         {
-            string resource = GetString(resourceKey);
+            string resource = GetResource(resourceKey, _currentLanguage, false) as string;
             // A missing key is returned unformatted, so placeholders in the key are never filled.
             if (resource == null)
                 return resourceKey;
@@ -247,10 +247,9 @@ namespace Common.Resources
 
             // For "Bullet" the key becomes "SYM_Bullet".
             var realSymbolKey = string.Format("SYM_{0}", symbolKey);
-            resource = GetString(realSymbolKey);
+            resource = GetResource(realSymbolKey, _currentLanguage, false) as string;
 
-            // GetString returns the key itself when missing, so this is not null on a miss and the
-            // "SYM_" key is returned rather than symbolKey.
+            // A missing symbol gives symbolKey itself.
             if (resource != null)
                 return resource;
 
