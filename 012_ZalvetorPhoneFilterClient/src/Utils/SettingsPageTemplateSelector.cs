@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Controls;
 using System.Windows;
-using Common.Services.Interfaces.PhoneDetectiveServices;
 using Zalvetor.PhoneFilter.Data;
 
 namespace Zalvetor.PhoneFilter.Client.Utils

@@ -1,12 +1,8 @@
 using System.Linq;
 using System.Text;
 using System.IO;
-using Zalvetor.Common.Utils.WPF.MVVM.Infra;
-using Zalvetor.Common.Utils.WPF.Screens;
 using Zalvetor.PhoneFilter.Data;
 using Zalvetor.PhoneFilter.Data.Matching;
-using Zalvetor.PhoneFilter.Data.PhoneData;
-using Zalvetor.PhoneFilter.Data.Questions;
 
 namespace Zalvetor.PhoneFilter.Client.ViewModels
 {

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Zalvetor.Common.Utils.WPF.Commands;
 using Zalvetor.Common.Utils.WPF.MVVM;
-using Zalvetor.PhoneFilter.Client.Infrastructure;
 using Zalvetor.PhoneFilter.Client.Utils.PhoneSupport;
 using Zalvetor.PhoneFilter.Client.Utils.ReportMetaData.Manager;
 using Zalvetor.PhoneFilter.Data;

@@ -21,8 +21,9 @@ namespace Zalvetor.PhoneFilter.Client.Utils.Tacs
 
         public string Key
         {
-            get { return "Tac"; }
-            // Assigned values are ignored, so Key is always "Tac".
+            // Matches the help text resource Questions_HelpTexts_TAC.
+            get { return "TAC"; }
+            // Assigned values are ignored, so Key is always "TAC".
             set { }
         }
 
