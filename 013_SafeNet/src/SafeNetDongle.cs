@@ -312,7 +312,8 @@ namespace SafeNet
 				HaspStatus stat = hdFile.Write(data, 0, 112);
 
 				// validate the status
-				SafeNetWrapper.CheckStatus(stat);
+				if (!SafeNetWrapper.CheckStatus(stat))
+					throw new SafeNetDongleException((ESafeNetStatusCode)Enum.Parse(typeof(ESafeNetStatusCode), stat.ToString()));
 			}
 		}
 

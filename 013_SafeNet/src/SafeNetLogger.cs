@@ -5,7 +5,7 @@ using System.Threading;
 namespace SafeNet
 {
 
-	internal class SafeNetLogger : ISafeNetLogger
+	public class SafeNetLogger : ISafeNetLogger
 	{
 		private readonly object _lockObject = new object();
 		private static readonly SafeNetLogger LoggerInstance = new SafeNetLogger();

@@ -94,7 +94,7 @@ namespace SafeNet.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;haspscope&gt;&lt;hasp&gt;&lt;feature id=&quot;1&quot;/&gt;&lt;/hasp&gt;&lt;/haspscope&gt;.
+        ///   Looks up a localized string similar to &lt;haspscope&gt;&lt;hasp id=&quot;{0}&quot;&gt;&lt;feature id=&quot;*&quot;/&gt;&lt;/hasp&gt;&lt;/haspscope&gt;.
         /// </summary>
         internal static string GetFeaturesScope {
             get {
@@ -103,19 +103,7 @@ namespace SafeNet.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;haspformat root=&quot;hasp_info&quot;&gt;
-        ///  &lt;hasp&gt;
-        ///   &lt;attribute name=&quot;id&quot; /&gt;
-        ///   &lt;attribute name=&quot;haspid&quot; /&gt;
-        ///   &lt;attribute name=&quot;loginlimit&quot; /&gt;
-        ///   &lt;feature&gt;
-        ///    &lt;attribute name=&quot;id&quot; /&gt;
-        ///    &lt;attribute name=&quot;sessions&quot; /&gt;
-        ///    &lt;element name=&quot;expires&quot; /&gt;
-        ///    &lt;attribute name=&quot;logins_factory_max&quot; /&gt;
-        ///   &lt;/feature&gt;
-        ///  &lt;/hasp&gt;
-        /// &lt;/haspformat&gt;.
+        ///   Looks up a localized string similar to &lt;haspformat root=&quot;admin_response&quot;&gt;&lt;feature&gt;&lt;element name=&quot;haspid&quot; /&gt;&lt;element name=&quot;productid&quot; /&gt;&lt;element name=&quot;productname&quot; /&gt;&lt;element name=&quot;featureid&quot; /&gt;&lt;element name=&quot;featurename&quot; /&gt;&lt;element name=&quot;countingtext&quot; /&gt;&lt;element name=&quot;logincount&quot; /&gt;&lt;element name=&quot;loginlimit&quot; /&gt;&lt;/feature&gt;&lt;/haspformat&gt;.
         /// </summary>
         internal static string GetFeaturesXml {
             get {
@@ -133,7 +121,7 @@ namespace SafeNet.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;haspformat root=&quot;keys&quot;&gt;&lt;hasp&gt;&lt;attribute name=&quot;haspid&quot; /&gt;&lt;element name=&quot;loginlimit&quot; /&gt;&lt;feature&gt;&lt;attribute name=&quot;id&quot; /&gt;&lt;/feature&gt;&lt;/hasp&gt;&lt;/haspformat&gt;.
+        ///   Looks up a localized string similar to &lt;haspformat root=&quot;admin_response&quot;&gt;&lt;hasp&gt;&lt;element name=&quot;vendorid&quot; /&gt;&lt;element name=&quot;haspid&quot; /&gt;&lt;element name=&quot;typename&quot; /&gt;&lt;element name=&quot;islocal&quot; /&gt;&lt;element name=&quot;localname&quot; /&gt;&lt;element name=&quot;local&quot; /&gt;&lt;element name=&quot;firmware&quot; /&gt;&lt;element name=&quot;loginlimit&quot; /&gt;&lt;element name=&quot;disabled&quot; /&gt;&lt;element name=&quot;hostname&quot; /&gt;&lt;element name=&quot;configuration&quot; /&gt;&lt;/hasp&gt;&lt;/haspformat&gt;.
         /// </summary>
         internal static string GetKeysXml {
             get {
@@ -151,7 +139,7 @@ namespace SafeNet.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;?xml version=&apos;1.0&apos; encoding=&apos;UTF-8&apos;?&gt;&lt;haspscope&gt;&lt;license&gt;&lt;feature id=&quot;100&quot; /&gt;&lt;/license&gt;&lt;/haspscope&gt;.
+        ///   Looks up a localized string similar to &lt;?xml version=&apos;1.0&apos; encoding=&apos;UTF-8&apos;?&gt;&lt;haspscope&gt;&lt;hasp id=&quot;{0}&quot; /&gt;&lt;/haspscope&gt;.
         /// </summary>
         internal static string LogIn {
             get {
