@@ -12,6 +12,11 @@ namespace Zalvetor.PhoneFilter.Data
         None = 0,
 
         /// <summary>
+        /// No type chosen, so phones of every type; the same value as None
+        /// </summary>
+        All = None,
+
+        /// <summary>
         /// device has no keyboard nor screens folding
         /// </summary>
         CandyBar,
