@@ -5,6 +5,13 @@ using Zalvetor.Common.Interfaces;
 using Zalvetor.Common.Services.Common;
 using Zalvetor.Common.Services.Infrastructure;
 using Zalvetor.Common.Services.Interfaces;
+using Zalvetor.Common.UI.Data.ObjectManager;
+using Zalvetor.Common.UI.Services.DataTemplates;
+using Zalvetor.Common.UI.Services.Events;
+using Zalvetor.Common.UI.Services.Selection;
+using Zalvetor.Common.UI.Services.Tools;
+using Zalvetor.Common.UI.Services.ViewModels;
+using Zalvetor.Common.UI.Services.ViewsInput;
 using Zalvetor.Common.UI.Utils;
 
 namespace Zalvetor.Common.UI
@@ -85,6 +92,15 @@ namespace Zalvetor.Common.UI
 		protected virtual void RegisterServices()
 		{
 			ServiceManager.Register<IApplicationService>(() => new ApplicationService());
+			// The managers are internal and reached only through ServiceManager. Each is created on
+			// its first Get, so the tools manager finds the views input manager registered.
+			ServiceManager.Register<IEventsManager>(() => new EventsManager());
+			ServiceManager.Register<IObjectsManager>(() => new ObjectsManager());
+			ServiceManager.Register<IViewsInputManager>(() => new ViewsInputsManager());
+			ServiceManager.Register<IToolsManager>(() => new ToolsManager());
+			ServiceManager.Register<ISelectionManager>(() => new SelectionManager());
+			ServiceManager.Register<IViewModelsManager>(() => new ViewModelsManager());
+			ServiceManager.Register<IDataTemplatesManager>(() => new DataTemplatesManager());
 		}
 
 		protected abstract Window StartupMainWindow();

@@ -10,8 +10,8 @@ namespace Zalvetor.Common.UI.Services.Selection
 
         public void Add(object obj, ESelectionMode mode)
         {
-            // NEW replaces the selection; any other mode adds to it.
-            if (mode == ESelectionMode.NEW)
+            // New replaces the selection; any other mode adds to it.
+            if (mode == ESelectionMode.New)
                 _Selection.Clear();
             _Selection.Add(obj);
             // Publishes the live set, not a copy. Re-adding an object already selected still
@@ -24,7 +24,7 @@ namespace Zalvetor.Common.UI.Services.Selection
             // A null sequence leaves the selection unchanged and publishes nothing.
             if(objs == null)
                 return;
-            if (mode == ESelectionMode.NEW)
+            if (mode == ESelectionMode.New)
                 _Selection.Clear();
             foreach (object o in objs)
                 _Selection.Add(o);

@@ -1,6 +1,5 @@
 using Zalvetor.Common.Interfaces;
 using Zalvetor.Common.UI.Utils;
-using Zalvetor.Common.UI.Utils.InfraEvents;
 using System;
 using System.Linq;
 using System.Windows;
@@ -100,7 +99,7 @@ namespace Zalvetor.Common.UI.Services.ViewsInput
             // Only when no view has been clicked does ActiveView depend on the default, so only
             // then does the change of default alter ActiveView.
             if (_ActiveView is null)
-                ActiveViewChangedEvent.Publish(new ActiveViewChangedEventDescription(view, oldDefaultActiveView));
+                InfraEvents.ActiveViewChangedEvent.Publish(new ActiveViewChangedEventDescription(view, oldDefaultActiveView));
         }
 
         /// <summary>

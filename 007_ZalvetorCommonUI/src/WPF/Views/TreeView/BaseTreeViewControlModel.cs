@@ -10,8 +10,6 @@ using System.Windows.Threading;
 using Zalvetor.Common.Interfaces;
 using Zalvetor.Common.Services.Infrastructure;
 using Zalvetor.Common.UI.Data.Tree;
-using Zalvetor.Common.UI.Localization;
-using Zalvetor.Common.UI.WPF.Messages;
 
 
 namespace Zalvetor.Common.UI.WPF.Views.TreeView
