@@ -40,14 +40,17 @@ namespace Zalvetor.PhoneFilter.Data.Localization
 			}
 		}
 
+		private static string _language;
+
 		public static string Language
 		{
 			get
 			{
-				return ConfigurationManager.AppSettings[LANGUAGE_CONFIGKEY] ?? "En";
+				return _language ?? ConfigurationManager.AppSettings[LANGUAGE_CONFIGKEY] ?? "En";
 			}
 			set
 			{
+				_language = value;
 				OnSettingsChanged();
 			}
 		}

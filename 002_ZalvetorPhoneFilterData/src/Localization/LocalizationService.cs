@@ -18,6 +18,7 @@ namespace Zalvetor.PhoneFilter.Data.Localization
 
 			var cultureInfo = new CultureInfo(languageName);
 			ResourceService.SetLanguage(cultureInfo);
+			_currentLanguage = languageName;
 		}
 		
 		public static string CurrentLanguage
