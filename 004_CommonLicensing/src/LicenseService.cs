@@ -16,7 +16,6 @@ using System.Windows.Interop;
 using System.Xml.Linq;
 using Common.Licensing.Cryptography;
 using Common.Licensing.Helpers;
-using Common.Licensing.License.EventArgs;
 using Common.Licensing.License.Features;
 using Common.Licensing.LicenseRequirements;
 using Common.Licensing.Notification;
@@ -27,7 +26,6 @@ using Common.Licensing.Verifiers;
 using Common.Licensing.Views;
 using Common.Licensing.Windows;
 using Common.Resources;
-using Zalvetor.Common.Services.Infrastructure.ExtensionMethod;
 using Zalvetor.Common.Services.Interfaces.Licensing;
 using Common.Licensing.Dongle;
 using SafeNet;
@@ -76,6 +74,9 @@ namespace Common.Licensing
 		private LicenseDongleDescriptor _lastConnectedNetDongle;
 		private LicenseService()
 		{
+			// The LIC_ and ENUM_ strings are found through ResourceService once this assembly's
+			// AssemblyResource is appended.
+			ResourceService.AppendResources(typeof(LicenseService).Assembly);
 			_blacklistedDeviceIDs = new HashSet<string>();
 			_blacklistIDsLoadingBackgroundWorker = new BackgroundWorker();
 			_blacklistIDsLoadingBackgroundWorker.DoWork += BlacklistIDsFillerDoWork;
@@ -383,7 +384,7 @@ namespace Common.Licensing
 				if (!IsDongleBlacklisted)
 				{
 					_verifier.Verify(ConnectedDongles);
-					_dongleLicenses = ConnectedDongles.Where((LicenseDongleDescriptor d) => d.DongleDescriptor.Status == DongleStatuses.Success).SelectMany((LicenseDongleDescriptor d) => d.Licenses).ToList();
+					_dongleLicenses = ConnectedDongles.Where((LicenseDongleDescriptor d) => d.DongleDescriptor.Status == DongleStatuses.Ok).SelectMany((LicenseDongleDescriptor d) => d.Licenses).ToList();
 					if (LicenseMode == Common.Licensing.UI.LicenseModes.Network)
 					{
 						// Network mode accepts exactly one dongle. With two or more, no dongle
@@ -394,7 +395,7 @@ namespace Common.Licensing
 							LogService.Instance.WriteWarning("More then 1 net dongle found: {0}", string.Join(",", DonglesSerial));
 							return false;
 						}
-						var netDongle = ConnectedDongles.FirstOrDefault((LicenseDongleDescriptor d) => d.DongleDescriptor.Status == DongleStatuses.Success);
+						var netDongle = ConnectedDongles.FirstOrDefault((LicenseDongleDescriptor d) => d.DongleDescriptor.Status == DongleStatuses.Ok);
 						if (netDongle == null)
 						{
 							return false;
@@ -619,7 +620,7 @@ namespace Common.Licensing
 				{
 					dongleFilterByMode = new SafeNetDongleFilterOptions()
 					{
-						DongleTypes = ESafeNetDongleTypeFilterOptions.Any
+						DongleTypes = ESafeNetDongleTypeFilterOptions.All
 					};
 				}
 				else
@@ -692,7 +693,7 @@ namespace Common.Licensing
 		}
 		/// <summary>
 		/// Throws before anything else if the registry paths are missing. The verify thread starts
-		/// before the sources are created, but it only waits until a run is queued. The final
+		/// once the verifier and the sources exist, so a run queued earlier waits for them. The final
 		/// Verify runs outside the try block, so its exceptions are not wrapped.
 		/// </summary>
 		public void Initialize(string licensingPath)
@@ -720,17 +721,17 @@ namespace Common.Licensing
 				// The blacklist loads asynchronously. Checks made before it finishes see an empty
 				// set, and its completion triggers a fresh verify through the refresh timer.
 				_blacklistIDsLoadingBackgroundWorker.RunWorkerAsync();
+				_verifier = new LicenseDateVerifier(_applicationRequirements, _subProducts);
+				_softwareLicenseSource = new RegistrySource();
+				_dongleLicenseSource = new HaspDongleSource(_applicationRequirements[0].Product, LicensingPath);
+				DongleSettings.OnSettingsChanged += DongleSettings_OnSettingsChanged;
+				_softwareLicenseSourceOld = new PARegistrySourceOld();
 				var thread = new Thread(VerifyExecuter)
 				{
 					IsBackground = true,
 					Name = "VerifyExecuter"
 				};
 				thread.Start();
-				_verifier = new LicenseDateVerifier(_applicationRequirements, _subProducts);
-				_softwareLicenseSource = new RegistrySource();
-				_dongleLicenseSource = new HaspDongleSource(_applicationRequirements[0].Product, LicensingPath);
-				DongleSettings.OnSettingsChanged += DongleSettings_OnSettingsChanged;
-				_softwareLicenseSourceOld = new PARegistrySourceOld();
 				Uri uri = new Uri("pack://application:,,,/Common.Licensing;component/UI/Resources/WPFResources/Buttons.xaml", UriKind.RelativeOrAbsolute);
 				ResourceDictionary resourceDictionary = new ResourceDictionary()
 				{
@@ -1144,7 +1145,11 @@ namespace Common.Licensing
 			}
 			var softwareLicenses = _softwareLicenseSource.GetLicenses();
 			LicenseServiceHelper.LogLicenses(softwareLicenses, "current software");
-			LicenseStructures.V4Licensing.VerifyAndBuildLicenses(array, challengeBytes, ComputerID, out var licensesFromFile);
+			if (LicenseStructures.V4Licensing.VerifyAndBuildLicenses(array, challengeBytes, ComputerID, out var licensesFromFile) != LicenseStructures.V4LicensingReturnValue.OK)
+			{
+				LogService.Instance.WriteError("Software update: license file couldn't be read");
+				throw new LicenseFileFormatException();
+			}
 			LicenseServiceHelper.LogLicenses(licensesFromFile, "software update file");
 			var list = new List<Zalvetor.Common.Services.Infrastructure.Enums.LicenseProduct>(_applicationRequirements.Select((LicenseRequirement f) => f.Product).Distinct());
 			LicenseServiceHelper.VerifyUpdateLicense(softwareLicenses, licensesFromFile, list, overrideLicense);
@@ -1503,7 +1508,7 @@ namespace Common.Licensing
 			{
 				return new SafeNetDongleFilterOptions()
 				{
-					DongleTypes = ESafeNetDongleTypeFilterOptions.Hardware
+					DongleTypes = ESafeNetDongleTypeFilterOptions.Local
 				};
 			}
 			var safeNetDongleFilterOptions = new SafeNetDongleFilterOptions(null, new string[1]
@@ -1548,7 +1553,7 @@ namespace Common.Licensing
 				license.Expires = enumerable2.First();
 				license.IsExpired = DateTime.Today > license.Expires;
 				license.Type = Common.Licensing.License.LicenseType.Demo;
-				license.Features = Common.Licensing.License.Features.EnumExtensions.GetProductFeaturesByValue(license.Product, 0L);
+				license.Features = Common.Licensing.License.Features.EnumExtensions.GetProductFeaturesByValue(license.Product, 0);
 			}
 		}
 		private IEnumerable<Common.Licensing.License.LicenseInfo> RefreshSoftwareLicenses()

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ServiceProcess;
 using System.Collections;
 using SafeNet;
+using Zalvetor.Common.Services.Infrastructure.Enums;
 using Zalvetor.Common.Services.Interfaces.Licensing;
 using System.Xml.Linq;
 using Common.Licensing.Dongle;
@@ -45,16 +46,16 @@ namespace Common.Licensing.Dongle
                             case DongleStatuses.DriverNotInstalled:
                                 LogService.Instance.WriteError("Dongle driver not installed.");
                                 break;
-                            case DongleStatuses.HaspServiceMissing:
+                            case DongleStatuses.MissingService:
                                 LogService.Instance.WriteError("Dongle service is missing.");
                                 break;
-                            case DongleStatuses.HaspServiceNotRunning:
+                            case DongleStatuses.ServiceNotRunning:
                                 LogService.Instance.WriteError("Dongle service is not running.");
                                 break;
-                            case DongleStatuses.Error:
+                            case DongleStatuses.UnknownError:
                                 LogService.Instance.WriteError("Dongle status error - unknown.");
                                 break;
-                            case DongleStatuses.OK:
+                            case DongleStatuses.Ok:
                                 LogService.Instance.WriteInfo("Dongle status is OK.");
                                 break;
                         }
@@ -65,7 +66,7 @@ namespace Common.Licensing.Dongle
 
         public DongleSettings DongleSettings { get; private set; }
         private readonly object _statusSync = new object();
-        private DongleStatuses _status = DongleStatuses.Error;
+        private DongleStatuses _status = DongleStatuses.UnknownError;
         private SafeNetWrapper _donglewWrapper = null;
         private int _product;
         private Dictionary<string, int> _logins = new Dictionary<string, int>();
@@ -142,26 +143,26 @@ namespace Common.Licensing.Dongle
         {
             var hpServiceStatus = new ServiceController();
             hpServiceStatus.ServiceName = "hasplms";
-            DongleStatuses status = DongleStatuses.OK;
+            DongleStatuses status = DongleStatuses.Ok;
             try
             {
                 hpServiceStatus.Refresh();
                 if (hpServiceStatus.Status != ServiceControllerStatus.Running)
-                    status = DongleStatuses.HaspServiceNotRunning;
+                    status = DongleStatuses.ServiceNotRunning;
             }
             catch (InvalidOperationException ex)
             {
                 LogService.Instance.WriteError("Failed to get Hasp service status: {0}", ex);
-                status = DongleStatuses.HaspServiceMissing;
+                status = DongleStatuses.MissingService;
             }
             catch (Exception ex)
             {
                 LogService.Instance.WriteError("Failed to get Hasp service status: {0}", ex);
-                status = DongleStatuses.Error;
+                status = DongleStatuses.UnknownError;
             }
 
             Status = status;
-            return status == DongleStatuses.OK;
+            return status == DongleStatuses.Ok;
         }
         /// <summary>
         /// Returns an empty list without touching the wrapper when the service is not running. A
@@ -183,7 +184,7 @@ namespace Common.Licensing.Dongle
             {
                 LogService.Instance.WriteError("Failed getting dongle infos, Error: {0}", ex);
                 safeNetDongles = new List<SafeNetDongle>();
-                this.Status = DongleStatuses.Error;
+                this.Status = DongleStatuses.UnknownError;
             }
 
             foreach (var safeNetDongle in safeNetDongles)
@@ -193,19 +194,25 @@ namespace Common.Licensing.Dongle
                 try
                 {
                     // Data is read only when the login succeeds. A dongle that cannot be logged
-                    // into is still returned, with Data left unset.
+                    // into is still returned, with Data left unset. A failed read still logs out.
                     if (dongle.LogIn("0"))
                     {
-                        byte[] data = safeNetDongle.ReadData();
-                        dongle.Data = data;
-                        dongle.LogOut();
+                        try
+                        {
+                            byte[] data = safeNetDongle.ReadData();
+                            dongle.Data = data;
+                        }
+                        finally
+                        {
+                            dongle.LogOut();
+                        }
                     }
                     dongles.Add(dongle);
                 }
                 catch (Exception ex)
                 {
                     dongle.LastError = ex;
-                    dongle.Status = DongleStatuses.Error;
+                    dongle.Status = DongleStatuses.UnknownError;
                 }
             }
 

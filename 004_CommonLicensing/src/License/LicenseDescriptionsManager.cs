@@ -35,8 +35,8 @@ namespace Common.Licensing.License
             _productsDescriptions.Add(LicenseProduct.PhysicalAnalyzer, "Physical Analyzer");
             _productsDescriptions.Add(LicenseProduct.PhoneFilter, "Phone Filter");
             _productsDescriptions.Add(LicenseProduct.LinkAnalysis, "Link Analysis");
-            _productsDescriptions.Add(LicenseProduct.PA_Forensics, "Computer Forensics");
-            _productsDescriptions.Add(LicenseProduct.BasicLanguagePack, Resources.ResourceService.GetString("LIC_Translation"));
+            _productsDescriptions.Add(LicenseProduct.ComputerForensics, "Computer Forensics");
+            _productsDescriptions.Add(LicenseProduct.BasicLanguagePack1, Resources.ResourceService.GetString("LIC_Translation"));
             _productsDescriptions.Add(LicenseProduct.BasicLanguagePack2, Resources.ResourceService.GetString("LIC_Translation"));
             _productsDescriptions.Add(LicenseProduct.PrimumLanguagePack, Resources.ResourceService.GetString("LIC_Translation"));
             _productsDescriptions.Add(LicenseProduct.CloudAnalyzer, "Cloud Analyzer");
@@ -54,7 +54,7 @@ namespace Common.Licensing.License
 
             var featuresDics = new Dictionary<Enum, Tuple<string, bool>>();
             var enumType = typeof(BasicLanguagePack1);
-            _featuresDescriptions.Add(LicenseProduct.BasicLanguagePack, featuresDics);
+            _featuresDescriptions.Add(LicenseProduct.BasicLanguagePack1, featuresDics);
             foreach (var name in Enum.GetNames(enumType))
             {
                 var nameLocalized = Resources.ResourceService.GetString(string.Format("ENUM_BasicLanguagePack1_{0}", name));

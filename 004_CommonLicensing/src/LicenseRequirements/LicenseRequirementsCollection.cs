@@ -10,7 +10,7 @@ namespace Common.Licensing.LicenseRequirements
     /// </summary>
     class LicenseRequirement
     {
-        public LicenseRequirement(LicenseProduct product, Enum feature, RequirementExpirationMode expirationMode, DateTime? expiresOn = null)
+        public LicenseRequirement(LicenseProduct product, Enum feature, LicenseRequirementExpirationMode expirationMode, DateTime? expiresOn = null)
         {
             this.Product = product;
             this.Feature = feature;
@@ -19,7 +19,7 @@ namespace Common.Licensing.LicenseRequirements
         }
         public LicenseProduct Product { get; private set; }
         public Enum Feature { get; private set; }
-        public RequirementExpirationMode ExpirationMode { get; private set; }
+        public LicenseRequirementExpirationMode ExpirationMode { get; private set; }
         public DateTime? ExpiresOn { get; private set; }
     }
 

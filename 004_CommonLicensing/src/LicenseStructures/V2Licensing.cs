@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using Common.Licensing.License;
+using Features = Common.Licensing.License.Features;
 
 namespace Common.Licensing.LicenseStructures
 {
@@ -29,8 +30,13 @@ namespace Common.Licensing.LicenseStructures
 
         private static readonly RSACryptoServiceProvider _rsa;
 
+        /// <summary>
+        /// With no public key in the resources no verifier is made, and no licence is built.
+        /// </summary>
         static V2Licensing()
         {
+            if (Properties.Resources.rsa_public_key == null)
+                return;
             _rsa = new RSACryptoServiceProvider();
             _rsa.FromXmlString(Properties.Resources.rsa_public_key);
         }
@@ -47,7 +53,7 @@ namespace Common.Licensing.LicenseStructures
             SHA1 sha = SHA1.Create();
             byte[] dataHash = sha.ComputeHash(data);
 
-            if (false == _rsa.VerifyHash(dataHash, null, cryptoHash))
+            if (_rsa == null || false == _rsa.VerifyHash(dataHash, null, cryptoHash))
             {
                 return;
             }

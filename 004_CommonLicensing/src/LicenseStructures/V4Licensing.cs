@@ -29,16 +29,23 @@ namespace Common.Licensing.LicenseStructures
         private static readonly ECDsaSigner _newVerifier;
         /// <summary>
         /// Both public keys are loaded once. A signature is accepted if either key verifies it.
+        /// A key missing from the resources gives no verifier, so nothing is accepted by it.
         /// </summary>
         static V4Licensing()
         {
-            _oldVerifier = new ECDsaSigner();
-            var keys = (ECPublicKeyParameters)(new PemReader(new StringReader(Properties.Resources.ecpubkey))).ReadObject();
-            _oldVerifier.Init(false, keys);
+            if (Properties.Resources.ecpubkey != null)
+            {
+                _oldVerifier = new ECDsaSigner();
+                var keys = (ECPublicKeyParameters)(new PemReader(new StringReader(Properties.Resources.ecpubkey))).ReadObject();
+                _oldVerifier.Init(false, keys);
+            }
 
-            _newVerifier = new ECDsaSigner();
-            var newKeys = (ECPublicKeyParameters)(new PemReader(new StringReader(Properties.Resources.NewEcpubkey))).ReadObject();
-            _newVerifier.Init(false, newKeys);
+            if (Properties.Resources.NewEcpubkey != null)
+            {
+                _newVerifier = new ECDsaSigner();
+                var newKeys = (ECPublicKeyParameters)(new PemReader(new StringReader(Properties.Resources.NewEcpubkey))).ReadObject();
+                _newVerifier.Init(false, newKeys);
+            }
         }
 
 
@@ -111,11 +118,13 @@ namespace Common.Licensing.LicenseStructures
 
         /// <summary>
         /// Everything except the trailing 48 bytes is signed. The signature is split into R (the
-        /// first 24 bytes) and S (the next 24), each read as an unsigned big-endian integer. The
-        /// data must be longer than 48 bytes.
+        /// first 24 bytes) and S (the next 24), each read as an unsigned big-endian integer. Data
+        /// of 48 bytes or less holds no signed content and is refused.
         /// </summary>
         internal static bool VerifySignature(byte[] rawData)
         {
+            if (rawData.Length <= 48)
+                return false;
             byte[] licenseData = new byte[rawData.Length - 48];
             Array.Copy(rawData, 0, licenseData, 0, licenseData.Length);
 
@@ -130,8 +139,8 @@ namespace Common.Licensing.LicenseStructures
             Array.Copy(rawData, rawData.Length - 48, sig, 0, sig.Length);
             BigInteger R = new BigInteger(1, sig, 0, sig.Length / 2);
             BigInteger S = new BigInteger(1, sig, sig.Length / 2, sig.Length / 2);
-            bool verify = _oldVerifier.VerifySignature(licenseData, R, S);
-            if (!verify)
+            bool verify = _oldVerifier != null && _oldVerifier.VerifySignature(licenseData, R, S);
+            if (!verify && _newVerifier != null)
             {
                 //verify with new key
                 verify = _newVerifier.VerifySignature(licenseData, R, S);

@@ -217,7 +217,7 @@ namespace Common.Licensing.UI
                     try
                     {
                         _helpFile = Path.Combine(Path.GetTempPath(), HelpFileName);
-                        File.WriteAllBytes(_helpFile, Resources.Help_UFEDProducts);
+                        File.WriteAllBytes(_helpFile, Properties.Resources.Help_UFEDProducts);
                     }
                     catch (Exception ex)
                     {

@@ -365,7 +365,7 @@ namespace Common.Licensing.UI
                 if (licsByProduct.TryGetValue(lic.Product, out currLicense))
                 {
                     // In case this is a product license with more licenses which govern it's functionalities
-                    EnumExtensions.Merge(currLicense.Features, lic.Features);
+                    currLicense.Features = EnumExtensions.Merge(currLicense.Features, lic.Features);
                 }
                 else
                 {
@@ -384,7 +384,7 @@ namespace Common.Licensing.UI
 
                 // For this product the feature description is listed, and the product name is
                 // added too when the physical functionality flag is set.
-                if (current.Product == LicenseProduct.PA)
+                if (current.Product == LicenseProduct.PhysicalAnalyzer)
                 {
                     //Special case for Physical Analyzer
                     if (current.Features.HasFlag(PAFeatures.PA_PhysicalFunctionality)) 

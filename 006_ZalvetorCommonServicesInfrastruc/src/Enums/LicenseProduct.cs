@@ -15,6 +15,8 @@ namespace Zalvetor.Common.Services.Infrastructure.Enums
         BasicLanguagePack1 = 9,
         CloudAnalyzer = 10,
         PrimumLanguagePack = 8,
-        BasicLanguagePack2 = 41
+        BasicLanguagePack2 = 41,
+        Academic = 42,
+        CancunUIZalvetorUFED = 43
     }
 }

@@ -16,9 +16,9 @@ namespace Common.Licensing.License.Features
 
         /// <summary>
         /// Throws when the two enums are of different types. Otherwise it parses the combined "a,
-        /// b" flag names. The parsed result is not returned, and sourceValue itself is not changed.
+        /// b" flag names and returns the result; sourceValue itself is not changed.
         /// </summary>
-        public static void Merge(this Enum sourceValue, Enum targetValue)
+        public static Enum Merge(this Enum sourceValue, Enum targetValue)
         {
             var sourceType = sourceValue.GetType();
             var targetType = targetValue.GetType();
@@ -26,7 +26,7 @@ namespace Common.Licensing.License.Features
             {
                 throw new ArgumentException("not the same type");
             }
-            Enum.Parse(sourceType, string.Format("{0}, {1}", sourceValue, targetValue));
+            return (Enum)Enum.Parse(sourceType, string.Format("{0}, {1}", sourceValue, targetValue));
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace Common.Licensing.License.Features
         {
             switch (product)
             {
-                case LicenseProduct.BasicLanguagePack:
+                case LicenseProduct.BasicLanguagePack1:
                     return typeof(BasicLanguagePack1);
                 case LicenseProduct.BasicLanguagePack2:
                     return typeof(BasicLanguagePack2);

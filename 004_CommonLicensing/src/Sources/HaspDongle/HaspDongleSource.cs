@@ -81,7 +81,7 @@ namespace Common.Licensing.Sources.HaspDongle
                 {
                     LogService.Instance.WriteError("Failed to parse dongle data: {0}, Error: {1}", descriptor.Serial, ex);
                     descriptor.LastError = ex;
-                    descriptor.Status = DongleStatuses.MemoryError;
+                    descriptor.Status = DongleStatuses.InvalidLicense;
                     result.Add(new LicenseDongleDescriptor(descriptor, null));
                 }
             }

@@ -251,7 +251,7 @@ namespace Common.Licensing.UI.VM
             {
 
                 // 2. check dongles .... 
-                if (LicenseService.Instance.DongleStatus != DongleStatuses.Success)
+                if (LicenseService.Instance.DongleStatus != DongleStatuses.Ok)
                 {
                     // A status other than Success that is not listed here leaves no message.
                     switch (LicenseService.Instance.DongleStatus)
@@ -259,13 +259,13 @@ namespace Common.Licensing.UI.VM
                         case DongleStatuses.DriverNotInstalled:
                             Message.SetMessage(ResourceService.GetString("LIC_DongleDriverNotInstalled"), MessageStates.Error);
                             break;
-                        case DongleStatuses.NoDongle:
+                        case DongleStatuses.MissingService:
                             Message.SetMessage(ResourceService.GetString("LIC_DongleServiceIsMissing"), MessageStates.Error);
                             break;
-                        case DongleStatuses.DongleNotRunning:
+                        case DongleStatuses.ServiceNotRunning:
                             Message.SetMessage(ResourceService.GetString("LIC_DongleServiceIsNotRunning"), MessageStates.Error);
                             break;
-                        case DongleStatuses.Failed:
+                        case DongleStatuses.UnknownError:
                             Message.SetMessage(ResourceService.GetString("LIC_DongleFailure"), MessageStates.Error);
                             break;
                     }

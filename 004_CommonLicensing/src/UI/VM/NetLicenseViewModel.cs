@@ -171,17 +171,17 @@ namespace Common.Licensing.UI.VM
             return base.CanHandleDongles(dongles);
         }
         /// <summary>
-        /// Network dongles are only queried when DongleStatus is None; in any other state the list
-        /// is cleared.
+        /// Network dongles are only queried when DongleStatus is Ok, that is when the dongle service
+        /// runs; in any other state the list is cleared.
         /// </summary>
         private void RefreshNetDongles()
         {
             IList<LicenseDongleDescriptor> licenses = null;
-            if (LicenseService.Instance.DongleStatus == DongleStatuses.None)
+            if (LicenseService.Instance.DongleStatus == DongleStatuses.Ok)
             {
                 string productStr = ((int)this._product).ToString(); 
                 var filter = new SafeNetDongleFilterOptions();
-                filter.DongleTypes = ESafeNetDongleTypeFilterOptions.NetWork;
+                filter.DongleTypes = ESafeNetDongleTypeFilterOptions.Network;
                 filter.FilterByFeatureId = true;
                 filter.FeatureIds = new List<string> { productStr };                
                 // The filter asks for the feature id, but the result is checked again on its
@@ -282,7 +282,7 @@ namespace Common.Licensing.UI.VM
             }
             catch (Exception ex)
             {
-                LogService.Instance.WriteError("Failed to Aaquire license [{0}]: {1}", lic.Id, ex);
+                LogService.Instance.WriteError("Failed to Aaquire license [{0}]: {1}", lic?.Id, ex);
             }
         }
 

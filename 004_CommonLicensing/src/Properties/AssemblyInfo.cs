@@ -1,0 +1,3 @@
+using Common.Resources;
+
+[assembly: AssemblyResource("Properties.Resources")]
