@@ -30,6 +30,7 @@ namespace Zalvetor.PhoneFilter.GalleryItemsEditor.ViewModels
          // Filter's setter needs this view, so Filter must not be set before BuildCategories has
          // run.
          _collectionView = (ListCollectionView)CollectionViewSource.GetDefaultView(Questions);
+         _collectionView.SortDescriptions.Add(new System.ComponentModel.SortDescription("Name", System.ComponentModel.ListSortDirection.Ascending));
          _collectionView.Filter = FilterFunc;
       }
 
