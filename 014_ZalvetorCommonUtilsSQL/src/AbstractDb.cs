@@ -87,7 +87,7 @@ namespace Zalvetor.Common.Utils.SQL
             {
                 // Special handling of DateTime fields
                 if (reader.GetDataTypeName(i) == "TIMESTAMP" && !reader.IsDBNull(i))
-                    row.Add(reader.GetName(i), reader.GetDouble(i));
+                    row.Add(reader.GetName(i), reader.GetDateTime(i));
                 else
                     row.Add(reader.GetName(i), reader.GetValue(i));
             }

@@ -368,8 +368,8 @@ namespace LorroTix.IO.Metadata
         /// <returns></returns>
         private sbyte ToSByte(byte[] data)
         {
-            // In an unchecked context, 0xFF gives 0, 0xFE gives -1, and 0x00 wraps to 1.
-            return (sbyte)(data[0] - 255);
+            // The byte is read as two's complement, so 0xFF gives -1 and 0x01 gives 1.
+            return (sbyte)data[0];
         }
 
         /// <summary>
@@ -801,7 +801,7 @@ namespace LorroTix.IO.Metadata
 
                     for (byte i = 0; i < confValues.Length; i++)
                     {
-                        switch (i)
+                        switch (confValues[i])
                         {
                             case 0: continue;
                             case 1: conf.Append("Y"); continue;

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.ObjectModel;
+using LorroTix;
+using LorroTix.Collections.Observables;
+using LorroTix.Collections.Specialized;
+using LorroTix.Filters;
+using Xunit;
+
+namespace Security.Tests.LorroTix
+{
+    public class CollectionsTests
+    {
+        [Fact]
+        public void FilteredCollectionFollowsTextWildcardAndSeparatedWordsFiltersAsSourceChanges()
+        {
+            var source = new ObservableCollection<string> { "red car", "blue bike", "car red" };
+            var view = new FilteredObservableCollection<string>(source);
+            var text = new TextFilter { FilterText = "CAR" };
+            view.ApplyFilter(text);
+            Assert.Equal(new[] { "red car", "car red" }, view);
+
+            source.Add("racecar");
+            Assert.Equal(new[] { "red car", "car red", "racecar" }, view);
+
+            text.FilterText = "b?ue*e";
+            Assert.Equal(new[] { "blue bike" }, view);
+
+            view.ApplyFilter(new SeparatedWordsTextFilter { FilterText = "red  car" });
+            source.Insert(0, "a red sports car");
+            Assert.Equal(new[] { "a red sports car", "red car" }, view);
+
+            view.ClearFilter();
+            Assert.Equal(5, view.Count);
+        }
+
+        [Fact]
+        public void ListDictionaryKeepsInsertionOrderThroughInsertsAndRemovals()
+        {
+            var dictionary = new ListDictionary<string, int> { { "c", 3 }, { "a", 1 }, { "b", 2 } };
+            dictionary.Remove("c");
+            dictionary["d"] = 4;
+            dictionary["a"] = 10;
+            dictionary.Remove("b");
+            dictionary.Add("b", 20);
+
+            Assert.Equal(new[] { "a", "d", "b" }, dictionary.Keys);
+            Assert.Equal(new[] { 10, 4, 20 }, dictionary.Values);
+            Assert.Throws<ArgumentException>(() => dictionary.Add("d", 5));
+        }
+
+        [Fact]
+        public void RangeComparisonsAndEqualityOperatorHoldWithNulls()
+        {
+            var range = new Range<string>("m", "c");
+            Assert.Equal("c", range.From);
+            Assert.True(range.IsInRange("c") && range.IsInRange("m") && range.IsInRange("d"));
+            Assert.False(range.IsInRange("n") || range.IsInRange(null));
+            Assert.True(new Range<string>(null, "c").IsInRange("a"));
+            Assert.False(new Range<string>("c", null).IsInRange("a"));
+
+            Range<string> none = null;
+            Assert.True(none == null);
+            Assert.False(range == null || null == range);
+            Assert.True(range == new Range<string>("c", "m"));
+            Assert.True(range != new Range<string>("c", null));
+            Assert.True(new Range<string>() == new Range<string>(null, null));
+        }
+    }
+}
