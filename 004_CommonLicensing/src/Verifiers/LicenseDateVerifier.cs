@@ -47,9 +47,10 @@ namespace Common.Licensing.Verifiers
             var versionDate = VersionDateCalculator.GetVersionDate();
             try
             {
-                if (DateTime.Today < versionDate)
+                // The version date is the UTC date of the build.
+                if (DateTime.UtcNow.Date < versionDate)
                 {
-                    throw new LicenseDateTimeFailureException(string.Format("The clock ({0:yyyy-MM-dd}) is set before the version date ({1:yyyy-MM-dd})", DateTime.Today, versionDate));
+                    throw new LicenseDateTimeFailureException(string.Format("The clock ({0:yyyy-MM-dd}) is set before the version date ({1:yyyy-MM-dd})", DateTime.UtcNow.Date, versionDate));
                 }
                 foreach (var license in all)
                 {
