@@ -400,7 +400,7 @@ namespace Common.Licensing.UI
             return sb.ToString().TrimEnd('-');
         }
 
-        private void TryCopyToClipboard(string value)
+        internal static void TryCopyToClipboard(string value)
         {
             // Up to three tries, 50 ms apart, because the clipboard can be briefly held by another
             // process. The user is told only when all three fail.

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using System.Threading;
-using System.Windows;
 using Common.Licensing.License;
 using Common.Resources;
 using Zalvetor.Common.Utils.WPF.MVVM;
@@ -62,27 +60,9 @@ namespace Common.Licensing.UI.VM
             return sb.ToString().Trim();
         }
 
-        /// <summary>
-        /// Up to three tries, 50 ms apart, because the clipboard can be held by another process for
-        /// a moment. The user is told only when all three fail.
-        /// </summary>
         protected void TryCopyToClipboard(string value)
         {
-            for (int i = 0; i < 3; ++i)
-            {
-                try
-                {
-                    Clipboard.SetText(value);
-                    return;
-                }
-                catch (Exception ex)
-                {
-                    LogService.Instance.WriteError(ex);
-                    Thread.Sleep(50);
-                }
-            }
-
-            MessageBox.Show(ResourceService.GetString("LIC_FailedToSetClipboard"));
+            SoftLicenseDeactivationVM.TryCopyToClipboard(value);
         }
     }
 }
