@@ -14,9 +14,9 @@ namespace Common.Licensing.LicenseStructures
             Enumerable.Range(0, 1792).Select(i => i * 1013 % 1792).ToArray();
 
         /// <summary>
-        /// The inverse of DEACTIVATION_BIT_PERMUTATION.
+        /// The inverse of DEACTIVATION_BIT_PERMUTATION: the positions ordered by the bit they take.
         /// </summary>
         internal static readonly int[] DEACTIVATION_REVERSE_BIT_PERMUTATION =
-            Enumerable.Range(0, 1792).Select(i => System.Array.IndexOf(DEACTIVATION_BIT_PERMUTATION, i)).ToArray();
+            Enumerable.Range(0, 1792).OrderBy(i => DEACTIVATION_BIT_PERMUTATION[i]).ToArray();
     }
 }
