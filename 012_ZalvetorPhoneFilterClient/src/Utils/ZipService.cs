@@ -37,7 +37,7 @@ namespace Zalvetor.PhoneFilter.Client.Utils
                     break;
 
                 var file = new FileInfo(files[i]);
-                var entryName = Path.GetFullPath(file.FullName).Substring(root.Length).Replace(Path.DirectorySeparatorChar, '/');
+                var entryName = file.FullName.Substring(root.Length).Replace(Path.DirectorySeparatorChar, '/');
                 using (var source = file.OpenRead())
                 {
                     source.CopyTo(zipFile.OpenEntry(entryName, file.Length, file.LastWriteTime));
