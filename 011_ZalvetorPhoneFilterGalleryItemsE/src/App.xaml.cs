@@ -1,6 +1,8 @@
 using Zalvetor.PhoneFilter.GalleryItemsEditor.Properties;
 using Zalvetor.PhoneFilter.GalleryItemsEditor.ViewModels;
+using Common.Resources;
 using System.IO;
+using System.Resources;
 using System.Windows;
 
 namespace Zalvetor.PhoneFilter.GalleryItemsEditor
@@ -17,6 +19,9 @@ namespace Zalvetor.PhoneFilter.GalleryItemsEditor
 
                 return;
             }
+
+            // The catalogue names its questions and items from the client's strings.
+            ResourceService.AppendMainResource(new ResourceManager("Zalvetor.PhoneFilter.GalleryItemsEditor.Properties.PhoneFilterStrings", typeof(App).Assembly));
 
             Application.Current.MainWindow = new MainWindow { DataContext = new MainVM() };
             Application.Current.MainWindow.Show();
