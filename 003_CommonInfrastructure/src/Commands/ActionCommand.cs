@@ -38,7 +38,8 @@ namespace Zalvetor.Common.Utils.WPF.Commands
     }
 
     /// <summary>
-    /// A command that runs an action on its parameter, which may be null.
+    /// A command that runs an action on its parameter. A parameter that is not a T, such as null or
+    /// the placeholder WPF binds once an item's container is removed, is passed as default(T).
     /// </summary>
     public class ActionCommand<T> : ICommand
     {
@@ -71,7 +72,7 @@ namespace Zalvetor.Common.Utils.WPF.Commands
 
         private static T Cast(object parameter)
         {
-            return parameter == null ? default(T) : (T)parameter;
+            return parameter is T ? (T)parameter : default(T);
         }
     }
 }

@@ -4,6 +4,7 @@ using Xunit;
 using Zalvetor.Common.Interfaces;
 using Zalvetor.Common.UI.Data.Tree;
 using Zalvetor.Common.UI.Services.ViewModels;
+using Zalvetor.Common.Utils.WPF.Commands;
 
 namespace Security.Tests.Framework
 {
@@ -32,6 +33,17 @@ namespace Security.Tests.Framework
             Assert.False(tree.RemoveItem(b, "b1"));
             Assert.Equal(new[] { "b2" }, b.Children.Select(node => (string)node.Data));
             Assert.Equal(2, changes);
+        }
+
+        [Fact]
+        public void GenericCommandPassesAParameterOfAnotherTypeAsDefault()
+        {
+            string received = "unset";
+            var command = new ActionCommand<string>(s => received = s, s => s == null);
+
+            Assert.True(command.CanExecute(new object()));
+            command.Execute(42);
+            Assert.Null(received);
         }
 
         private class ItemViewModel : IViewModel
