@@ -19,6 +19,7 @@ namespace Security.Tests.LorroTix
                 Assert.Equal(ExifOrientation.Rotate90, tags[ExifTags.Orientation]);
                 Assert.Equal(ExifMeteringMode.MultiSegment, tags[ExifTags.MeteringMode]);
                 Assert.Equal("RGB", tags[ExifTags.ComponentsConfiguration]);
+                Assert.Equal(new System.DateTime(2026, 12, 13, 21, 40, 5), tags[ExifTags.DateTime]);
 
                 string make;
                 sbyte signedByte;
@@ -31,13 +32,13 @@ namespace Security.Tests.LorroTix
         }
 
         /// <summary>
-        /// SOI, then APP1 holding a TIFF block: IFD0 (Make, Orientation, Exif IFD, a signed byte),
+        /// SOI, then APP1 holding a TIFF block: IFD0 (Make, Orientation, DateTime, Exif IFD, a signed byte),
         /// the Exif IFD (ComponentsConfiguration R G B, MeteringMode) and IFD1 (JPEG thumbnail).
         /// </summary>
         private static byte[] JpegWithExif(bool littleEndian)
         {
-            const uint exifIfd = 8 + 2 + 4 * 12 + 4, ifd1 = exifIfd + 2 + 2 * 12 + 4;
-            const uint make = ifd1 + 2 + 3 * 12 + 4, thumbnail = make + 7;
+            const uint exifIfd = 8 + 2 + 5 * 12 + 4, ifd1 = exifIfd + 2 + 2 * 12 + 4;
+            const uint make = ifd1 + 2 + 3 * 12 + 4, date = make + 7, thumbnail = date + 20;
             var tiff = new List<byte>();
             System.Action<uint, int> put = (value, size) =>
             {
@@ -53,10 +54,11 @@ namespace Security.Tests.LorroTix
             };
             tiff.AddRange(Encoding.ASCII.GetBytes(littleEndian ? "II" : "MM"));
             put(0x2A, 2); put(8, 4);
-            put(4, 2); entry(0x010F, 2, 7, make); entry(0x0112, 3, 1, 6); entry(0x8769, 4, 1, exifIfd); entry(0xC000, 6, 1, 0xFE); put(ifd1, 4);
+            put(5, 2); entry(0x010F, 2, 7, make); entry(0x0112, 3, 1, 6); entry(0x0132, 2, 20, date); entry(0x8769, 4, 1, exifIfd); entry(0xC000, 6, 1, 0xFE); put(ifd1, 4);
             put(2, 2); put(0x9101, 2); put(7, 2); put(4, 4); tiff.AddRange(new byte[] { 4, 5, 6, 0 }); entry(0x9207, 3, 1, 5); put(0, 4);
             put(3, 2); entry(0x0103, 3, 1, 6); entry(0x0201, 4, 1, thumbnail); entry(0x0202, 4, 1, 4); put(0, 4);
             tiff.AddRange(Encoding.ASCII.GetBytes("Camera\0"));
+            tiff.AddRange(Encoding.ASCII.GetBytes("2026:12:13 21:40:05\0"));
             tiff.AddRange(new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
 
             var jpeg = new List<byte> { 0xFF, 0xD8, 0xFF, 0xE1, (byte)((tiff.Count + 8) >> 8), (byte)(tiff.Count + 8) };

@@ -8,6 +8,7 @@ namespace LorroTix.IO.Metadata
         Compression = 0x0103,
         Orientation = 0x0112,
         ResolutionUnit = 0x0128,
+        DateTime = 0x0132,
 
         /// <summary>
         /// IFD1: offset of the JPEG thumbnail, relative to the TIFF header.
@@ -33,6 +34,8 @@ namespace LorroTix.IO.Metadata
         /// </summary>
         GPSIFDOffset = 0x8825,
 
+        DateTimeOriginal = 0x9003,
+        DateTimeDigitized = 0x9004,
         ComponentsConfiguration = 0x9101,
         MeteringMode = 0x9207,
         Flash = 0x9209,
