@@ -7,33 +7,12 @@ namespace Zalvetor.Common.Utils.WPF.Commands
     /// A command that runs an action, when its optional can-execute allows. Can-execute is asked
     /// again whenever WPF requeries its commands.
     /// </summary>
-    public class ActionCommand : ICommand
+    public class ActionCommand : ActionCommand<object>
     {
-        private readonly Action _execute;
-        private readonly Func<bool> _canExecute;
-
         public ActionCommand(Action execute, Func<bool> canExecute = null)
+            : base(execute == null ? null : new Action<object>(parameter => execute()),
+                   canExecute == null ? null : new Func<object, bool>(parameter => canExecute()))
         {
-            if (execute == null)
-                throw new ArgumentNullException("execute");
-            _execute = execute;
-            _canExecute = canExecute;
-        }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return _canExecute == null || _canExecute();
-        }
-
-        public void Execute(object parameter)
-        {
-            _execute();
         }
     }
 
