@@ -37,8 +37,9 @@ namespace Common.Licensing.UI
             ApplyChanges = new ActionCommand(ApplayChangesCommandExecute, ApplayChangesCommandCanExecute);
             CancelChanges = new ActionCommand(CancelChangesCommandExecute);
             CurrentConfiguration = _originalValues.Configuration;
-            // Port is not filled from the stored value and starts empty.
             Host = _originalValues.DongleNetworkHost;
+            // A stored 0 is a blank port, as Apply stores it.
+            Port = _originalValues.DongleNetworkPort == 0 ? string.Empty : _originalValues.DongleNetworkPort.ToString();
         }
 
         /// <summary>
@@ -150,10 +151,12 @@ namespace Common.Licensing.UI
 
         bool ApplayChangesCommandCanExecute()
         {
-            // Apply is enabled only when there is no port error and either the configuration or
-            // the host changed. A port change alone does not enable it.
+            // Apply is enabled only when there is no port error and the configuration, the host or
+            // the port (blank counts as 0, as Apply stores it) changed.
+            ushort port;
             return !_hasErrors && (_originalValues.Configuration != CurrentConfiguration ||
-                _originalValues.DongleNetworkHost != Host);
+                _originalValues.DongleNetworkHost != Host ||
+                _originalValues.DongleNetworkPort != (ushort.TryParse(Port, out port) ? port : 0));
         }
 
         void ApplayChangesCommandExecute()
