@@ -24,7 +24,7 @@ namespace SafeNet
 		{
 #if DEBUG
 			var spam = new SpamProtection(TimeSpan.FromSeconds(1));
-			while (!DevelopmentHelpers.PauseProcessing
+			while (DevelopmentHelpers.PauseProcessing
 				&& spam.CanExecute())
 			{
 				//somebody is connecting with PauseProcessing
