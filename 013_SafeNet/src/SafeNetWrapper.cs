@@ -89,13 +89,13 @@ namespace SafeNet
             // Goes straight to the local license manager's web interface on port 1947, ignoring
             // the configured host and port, so only a key on this machine can blink.
             var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:1947/action.html?blinkon=" + id);
-            request.GetResponse();
+            request.GetResponse().Close();
         }
 
         public void StopBlinkLocalDongle(string id)
         {
             var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:1947/action.html?blinkoff=" + id);
-            request.GetResponse();
+            request.GetResponse().Close();
         }
 
         /// <summary>
