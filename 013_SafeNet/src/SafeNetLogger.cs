@@ -29,7 +29,7 @@ namespace SafeNet
 			}
 			catch (Exception e)
 			{
-				Debug(String.Format("Failed while creating file, Message: {0}{1} StackTrace: {2}", e.Message, Environment.NewLine,e.StackTrace));
+				Trace.WriteLine(String.Format("Failed while creating file, Message: {0}{1} StackTrace: {2}", e.Message, Environment.NewLine,e.StackTrace));
 			}
 		}
 
