@@ -117,6 +117,16 @@ namespace Security.Tests.Framework
         }
 
         [Fact]
+        public void SubscriberThrowingOnTheFirstAddUnderAKeyLeavesTheKeysUnlocked()
+        {
+            IObjectsManager objects = new ObjectsManager();
+            _events.GetEvent<WorldChangedEvent>().Subscribe(change => { throw new InvalidOperationException(); }, true);
+
+            Assert.Throws<InvalidOperationException>(() => objects.Add("key", 1));
+            Assert.True(Task.Run(() => objects.Remove("key")).Wait(5000));
+        }
+
+        [Fact]
         public void SelectionChangesArePublishedWithTheNewSelection()
         {
             var published = new List<object[]>();

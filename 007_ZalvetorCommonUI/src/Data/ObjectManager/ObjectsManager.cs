@@ -120,13 +120,19 @@ namespace Zalvetor.Common.UI.Data.ObjectManager
             }
             else
             {
-                ObservableCollection<object> newCollection = new ObservableCollection<object>();
-                _KeyToCollection.Add(Key, newCollection);
-                // Subscribed before the first Add so that addition is published too. The new
-                // collection is filled before other threads can reach it.
-                Subscribe(newCollection);
-                newCollection.Add(value);
-                Monitor.Exit(_KeyToCollection);
+                try
+                {
+                    ObservableCollection<object> newCollection = new ObservableCollection<object>();
+                    _KeyToCollection.Add(Key, newCollection);
+                    // Subscribed before the first Add so that addition is published too. The new
+                    // collection is filled before other threads can reach it.
+                    Subscribe(newCollection);
+                    newCollection.Add(value);
+                }
+                finally
+                {
+                    Monitor.Exit(_KeyToCollection);
+                }
             }
         }
 
@@ -141,7 +147,10 @@ namespace Zalvetor.Common.UI.Data.ObjectManager
             if (_KeyToCollection.TryGetValue(Key, out Collection))
             {
                 Monitor.Exit(_KeyToCollection);
-                objectRemoved = (Collection as ObservableCollection<object>).Remove(value);
+                lock (Collection)
+                {
+                    objectRemoved = (Collection as ObservableCollection<object>).Remove(value);
+                }
             }
             else
             {
