@@ -72,11 +72,19 @@ namespace Zalvetor.Common.UI.Services.Tools
                     }
                     break;
 
-                // This is the same as a plain push: the new tool goes on top of the current one,
-                // and the current one stays active beneath it.
+                // With no current tool this is a plain push. Otherwise the new tool goes just
+                // beneath the current one, which stays current.
                 case EToolActivationOptions.ActivateNewOneUnderCurrentToolIfOneExists:
                     {
-                        ActivateTool(tool);
+                        if (_ActiveToolCurrent == null || _ActiveToolCurrent == tool)
+                            ActivateTool(tool);
+                        else if (tool != null)
+                        {
+                            _ActiveTools.Remove(tool);
+                            tool.OnGoingToBeActivated();
+                            _ActiveTools.AddAfter(_ActiveTools.First, tool);
+                            tool.OnActivated();
+                        }
                     }
                     break;
             }
