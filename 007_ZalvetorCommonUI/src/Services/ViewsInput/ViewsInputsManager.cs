@@ -203,8 +203,11 @@ namespace Zalvetor.Common.UI.Services.ViewsInput
             if (_Views.Contains(sender as IView))
             {
                 // Any mouse button makes the clicked view active before subscribers run, so they
-                // already see it as ActiveView.
+                // already see it as ActiveView. A change of active view is published first.
+                var oldActiveView = ActiveView;
                 _ActiveView = sender as IView;
+                if (oldActiveView != _ActiveView)
+                    InfraEvents.ActiveViewChangedEvent.Publish(new ActiveViewChangedEventDescription(_ActiveView, oldActiveView));
                 _ViewMouseDown(sender, e);
             }
         }
