@@ -85,7 +85,7 @@ namespace Zalvetor.Common.UI.Data.Tree
 
         public override string ToString()
         {
-            return _Data.ToString();
+            return _Data == null ? string.Empty : _Data.ToString();
         }
 
         /// <summary>

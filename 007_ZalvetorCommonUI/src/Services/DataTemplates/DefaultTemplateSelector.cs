@@ -9,8 +9,10 @@ namespace Zalvetor.Common.UI.Services.DataTemplates
     {
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
-            // T is the first key and the item's runtime type is the second, so a null item cannot
-            // be looked up.
+            // T is the first key and the item's runtime type is the second, so a null item has no
+            // template.
+            if (item == null)
+                return null;
             return ServiceManager.Get<IDataTemplatesManager>().GetTemplate(typeof(T), item.GetType());
         }
     }
