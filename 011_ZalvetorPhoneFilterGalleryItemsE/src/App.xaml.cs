@@ -31,9 +31,9 @@ namespace Zalvetor.PhoneFilter.GalleryItemsEditor
         {
             string path;
 
-            // The folder is asked for only once and then kept in user settings. A saved folder is
-            // not checked for existence here.
-            if (string.IsNullOrEmpty(Settings.Default.FolderPath))
+            // The folder is asked for once and then kept in user settings. A saved folder that no
+            // longer exists is asked for again.
+            if (string.IsNullOrEmpty(Settings.Default.FolderPath) || !Directory.Exists(Settings.Default.FolderPath))
             {
                 var fbd = new System.Windows.Forms.FolderBrowserDialog { Description = "Select Gallery Items folder" };
 
