@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -17,7 +18,7 @@ namespace Zalvetor.PhoneFilter.Client.Views
 
             if (menu != null)
             {
-                foreach (MenuItem item in menu.Items)
+                foreach (MenuItem item in menu.Items.OfType<MenuItem>())
                     item.Click += OnClick;
             }
 
