@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Windows.Controls;
 using Zalvetor.Common.UI.WPF.Helpers;
 using System.Windows;
@@ -19,8 +19,9 @@ namespace Zalvetor.PhoneFilter.Client.Utils
 
         /// <summary>
         /// Found viewers are cached per control, so the visual tree is searched once per control.
+        /// The cache holds its controls weakly, so closed views can be collected.
         /// </summary>
-        private static readonly Dictionary<Control, ScrollViewer> _controlToScrollViewer = new Dictionary<Control, ScrollViewer>();
+        private static readonly ConditionalWeakTable<Control, ScrollViewer> _controlToScrollViewer = new ConditionalWeakTable<Control, ScrollViewer>();
 
         public static object GetBinding(Control obj)
         {
@@ -44,7 +45,7 @@ namespace Zalvetor.PhoneFilter.Client.Utils
                 // cached then, so the next change searches again.
                 if (scrollViewer == null)
                     return;
-                _controlToScrollViewer[control] = scrollViewer;
+                _controlToScrollViewer.Add(control, scrollViewer);
             }
 
             scrollViewer.ScrollToTop();

@@ -405,8 +405,8 @@ namespace Zalvetor.PhoneFilter.Client.ViewModels
 
         private static void ShowUserGuide()
         {
-            // Resolved against the current working directory, not the executable's folder.
-            var path = Path.Combine(Directory.GetCurrentDirectory(), "Resources", "Guide.pdf");
+            // Resolved against the executable's folder, where the build copies the guide.
+            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "Guide.pdf");
 
             if (!File.Exists(path))
             {
