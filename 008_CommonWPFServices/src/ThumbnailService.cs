@@ -23,7 +23,7 @@ namespace Common.WPF.Services
     public class ThumbnailService : IDisposable
     {
         /// <summary>
-        /// Height limit used for every extraction, in pixels.
+        /// Height limit used for extractions without a container, in pixels.
         /// </summary>
         private const int DefaultThumbnailSize = 80;
 
@@ -185,7 +185,7 @@ namespace Common.WPF.Services
             {
                 // Data still waiting to be stored is served before any container is asked.
                 image = CreateBitmapImage(request.ThumbnailData);
-                return true;
+                return image != null;
             }
             IThumbnailContainer container;
             if (_containers.TryGetValue(containerId, out container))
@@ -318,12 +318,14 @@ namespace Common.WPF.Services
             {
                 Size thumbSize = GetThumbSize(image.Width, image.Height, size);
                 // GetThumbnailImage requires an abort callback. This one never aborts.
-                Image thumb = image.GetThumbnailImage(thumbSize.Width, thumbSize.Height, () => false, IntPtr.Zero);
-                var resultStream = new MemoryStream();
-                // The thumbnail is written in the same format as the source picture, and the
-                // stream is left positioned at its end.
-                thumb.Save(resultStream, image.RawFormat);
-                return resultStream;
+                using (Image thumb = image.GetThumbnailImage(thumbSize.Width, thumbSize.Height, () => false, IntPtr.Zero))
+                {
+                    var resultStream = new MemoryStream();
+                    // The thumbnail is written in the same format as the source picture, and the
+                    // stream is left positioned at its end.
+                    thumb.Save(resultStream, image.RawFormat);
+                    return resultStream;
+                }
             }
         }
 
@@ -375,8 +377,8 @@ namespace Common.WPF.Services
                 {
                     Stream thumbStream =
                         (request.Data == null
-                            ? ExtractThumbnail(request.Path, DefaultThumbnailSize)
-                            : ExtractThumbnail(request.Data, DefaultThumbnailSize));
+                            ? ExtractThumbnail(request.Path, container.ThumbnailSize)
+                            : ExtractThumbnail(request.Data, container.ThumbnailSize));
                     if (thumbStream != null)
                     {
                         var thumbDataBytes = new byte[thumbStream.Length];
@@ -450,7 +452,11 @@ namespace Common.WPF.Services
                     // The lookup uses the image id only, whatever container was asked for.
                     if (_pendingStoreRequests.TryGetValue(request.ImageId, out storeRequest))
                     {
-                        ThumbnailExtractionResult result = CreateResult(storeRequest.ThumbnailData, request.OutputPath);
+                        // An empty entry marks an empty picture, answered with the placeholder as
+                        // in the container path.
+                        ThumbnailExtractionResult result = storeRequest.ThumbnailData.Length > 0
+                            ? CreateResult(storeRequest.ThumbnailData, request.OutputPath)
+                            : new ThumbnailExtractionResult(null, _emptyImage, new EmptyImageException());
                         request.Token.SetResult(result);
                         continue;
                     }
