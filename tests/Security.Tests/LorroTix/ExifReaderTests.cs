@@ -31,11 +31,22 @@ namespace Security.Tests.LorroTix
             }
         }
 
+        [Fact]
+        public void ZeroedDateStaysAStringAndTheOtherTagsAreStillRead()
+        {
+            using (var reader = new ExifReader(new MemoryStream(JpegWithExif(true, "0000:00:00 00:00:00"))))
+            {
+                IDictionary<ExifTags, object> tags = reader.GetAllExistingData();
+                Assert.Equal("0000:00:00 00:00:00", tags[ExifTags.DateTime]);
+                Assert.Equal(ExifOrientation.Rotate90, tags[ExifTags.Orientation]);
+            }
+        }
+
         /// <summary>
         /// SOI, then APP1 holding a TIFF block: IFD0 (Make, Orientation, DateTime, Exif IFD, a signed byte),
         /// the Exif IFD (ComponentsConfiguration R G B, MeteringMode) and IFD1 (JPEG thumbnail).
         /// </summary>
-        private static byte[] JpegWithExif(bool littleEndian)
+        private static byte[] JpegWithExif(bool littleEndian, string dateTime = "2026:12:13 21:40:05")
         {
             const uint exifIfd = 8 + 2 + 5 * 12 + 4, ifd1 = exifIfd + 2 + 2 * 12 + 4;
             const uint make = ifd1 + 2 + 3 * 12 + 4, date = make + 7, thumbnail = date + 20;
@@ -58,7 +69,7 @@ namespace Security.Tests.LorroTix
             put(2, 2); put(0x9101, 2); put(7, 2); put(4, 4); tiff.AddRange(new byte[] { 4, 5, 6, 0 }); entry(0x9207, 3, 1, 5); put(0, 4);
             put(3, 2); entry(0x0103, 3, 1, 6); entry(0x0201, 4, 1, thumbnail); entry(0x0202, 4, 1, 4); put(0, 4);
             tiff.AddRange(Encoding.ASCII.GetBytes("Camera\0"));
-            tiff.AddRange(Encoding.ASCII.GetBytes("2026:12:13 21:40:05\0"));
+            tiff.AddRange(Encoding.ASCII.GetBytes(dateTime + "\0"));
             tiff.AddRange(new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
 
             var jpeg = new List<byte> { 0xFF, 0xD8, 0xFF, 0xE1, (byte)((tiff.Count + 8) >> 8), (byte)(tiff.Count + 8) };

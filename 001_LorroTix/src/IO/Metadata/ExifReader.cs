@@ -992,8 +992,8 @@ namespace LorroTix.IO.Metadata
                     if (value is string && ((string)value).Contains(':'))
                     {
                         // Turns strings shaped like "yyyy:MM:dd HH:mm:ss" into DateTime. Parts
-                        // that parse but are out of range, e.g. month 00, make the DateTime
-                        // constructor throw.
+                        // that parse but are out of range, e.g. the zeroed "0000:00:00 00:00:00",
+                        // leave the string as it is.
                         string[] line = ((string)value).Split(' ');
                         if (line.Length == 2)
                         {
@@ -1016,7 +1016,14 @@ namespace LorroTix.IO.Metadata
                                             int.TryParse(timings[1], out min) &&
                                             int.TryParse(timings[2], out sec))
                                         {
-                                            value = new DateTime(year, month, day, hour, min, sec);
+                                            try
+                                            {
+                                                value = new DateTime(year, month, day, hour, min, sec);
+                                            }
+                                            catch (ArgumentOutOfRangeException)
+                                            {
+                                                // The string is kept.
+                                            }
                                         }
                                     }
                                 }
