@@ -25,9 +25,10 @@ namespace LorroTix.Utilities
             ulong val = 1;
             uint  n   = (uint)num;
             // Factorial(5) multiplies 2*3*4*5 = 120. A num of 0 or 1 skips the loop and returns 1.
+            // Above 20 the product no longer fits a ulong and OverflowException is thrown.
             for (ulong i = 2; i <= n; i++)
             {
-                val *= i; // calculate factorial
+                val = checked(val * i); // calculate factorial
             }
             return val;
         }
@@ -53,9 +54,15 @@ namespace LorroTix.Utilities
             {
                 return 1; // according to definition
             }
-            // For example, n = 5 and k = 2 gives 120 / (2 * 6) = 10. Both factorials are computed
-            // in full before dividing.
-            return MathEx.Factorial(n) / (MathEx.Factorial(k) * MathEx.Factorial(n - k));
+            // For example, n = 5 and k = 2 gives 4 / 1 = 4, then 4 * 5 / 2 = 10. Each step is the
+            // coefficient for n - k + i and i, so the division is exact and no factorial of n is
+            // needed.
+            ulong coefficient = 1;
+            for (int i = 1; i <= k; i++)
+            {
+                coefficient = checked(coefficient * (ulong)(n - k + i)) / (ulong)i;
+            }
+            return coefficient;
         }
     }
 }
