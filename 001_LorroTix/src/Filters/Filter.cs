@@ -203,8 +203,9 @@ namespace LorroTix.Filters
 			string[] words = SplitText(FilterText);
 			if (words.Length == 0)
 			{
-				_regex = null;
-				_useRegex = false;
+				// Text of spaces alone holds no word, so every item with text passes.
+				_regex = new Regex(".*");
+				_useRegex = true;
 				return;
 			}
 

@@ -1,3 +1,4 @@
+using LorroTix.Filters;
 using LorroTix.Utilities;
 using Xunit;
 
@@ -5,6 +6,25 @@ namespace Security.Tests.LorroTix
 {
     public class FiltersAndMathsTests
     {
+        private class WordsFilter : ExtendedTextFilter
+        {
+            protected override string[] GetItemStrings(object item)
+            {
+                return new[] { (string)item };
+            }
+        }
+
+        [Fact]
+        public void ExtendedFilterOfSpacesAloneLetsItemsThroughAndWordsMatchInAnyOrder()
+        {
+            var filter = new WordsFilter { FilterText = "   " };
+            Assert.True(filter.PassesFilter("red car"));
+
+            filter.FilterText = "car red";
+            Assert.True(filter.PassesFilter("a red sports car"));
+            Assert.False(filter.PassesFilter("blue bike"));
+        }
+
         [Fact]
         public void BinomialCoefficientIsRightPastTwentyOne()
         {
