@@ -41,6 +41,7 @@ namespace LorroTix
         /// <param name="stream">Stream in which the image is stored.</param>
         /// <param name="allowMirroring">Mirroring information.</param>
         public StreamImageInfo(Stream stream, bool allowMirroring)
+            : base(allowMirroring)
         {
             if(stream == null)
             {

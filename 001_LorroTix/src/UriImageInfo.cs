@@ -38,6 +38,7 @@ namespace LorroTix
         /// <param name="uri">Uri of image.</param>
         /// <param name="allowMirroring">Mirroring information.</param>
         public UriImageInfo(Uri uri, bool allowMirroring)
+            : base(allowMirroring)
         {
             if(uri == null)
             {
@@ -61,6 +62,7 @@ namespace LorroTix
         /// <param name="uri">Uri of image.</param>
         /// <param name="allowMirroring">Mirroring information.</param>
         public UriImageInfo(string uri, bool allowMirroring)
+            : base(allowMirroring)
         {
             // Null is checked before parsing so that the exception names "uri".
             if(uri == null)

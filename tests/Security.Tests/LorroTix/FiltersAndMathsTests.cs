@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using LorroTix;
 using LorroTix.Filters;
 using LorroTix.Utilities;
 using Xunit;
@@ -23,6 +26,14 @@ namespace Security.Tests.LorroTix
             filter.FilterText = "car red";
             Assert.True(filter.PassesFilter("a red sports car"));
             Assert.False(filter.PassesFilter("blue bike"));
+        }
+
+        [Fact]
+        public void ImageInfosKeepTheMirroringTheyAreGiven()
+        {
+            Assert.True(new StreamImageInfo(new MemoryStream(), true).AllowMirroring);
+            Assert.True(new UriImageInfo(new Uri("http://example.com/a.png"), true).AllowMirroring);
+            Assert.True(new UriImageInfo("http://example.com/a.png", true).AllowMirroring);
         }
 
         [Fact]
