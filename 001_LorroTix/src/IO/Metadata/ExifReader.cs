@@ -858,17 +858,16 @@ namespace LorroTix.IO.Metadata
             else
             {
                 // A 10-character string is parsed as a date only, e.g. "2010:05:17". Anything else
-                // must be exactly "yyyy:MM:dd HH:mm:ss". ParseExact throws FormatException for
-                // other text instead of returning false.
+                // must be exactly "yyyy:MM:dd HH:mm:ss". Other text returns false with
+                // DateTime.MinValue.
                 if (str.Length == 10)
                 {
-                    result = DateTime.ParseExact(str, "yyyy:MM:dd", System.Globalization.CultureInfo.InvariantCulture);
+                    return DateTime.TryParseExact(str, "yyyy:MM:dd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out result);
                 }
                 else
                 {
-                    result = DateTime.ParseExact(str, "yyyy:MM:dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    return DateTime.TryParseExact(str, "yyyy:MM:dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out result);
                 }
-                return true;
             }
         }
 
