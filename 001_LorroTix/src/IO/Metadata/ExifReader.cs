@@ -63,11 +63,6 @@ namespace LorroTix.IO.Metadata
                 throw new ArgumentNullException("stream");
             }
 
-            if (stream.Length == 0)
-            {
-                throw new ArgumentException("Stream length cannot be 0.");
-            }
-
             if (!stream.CanSeek)
             {
                 throw new InvalidOperationException("ExifReader requires a seekable stream.");
@@ -84,6 +79,12 @@ namespace LorroTix.IO.Metadata
             {
                 _stream = stream;
                 _reader = new BinaryReader(_stream);
+
+                // Checked inside the try, so an empty file opened by name is closed as well.
+                if (stream.Length == 0)
+                {
+                    throw new ArgumentException("Stream length cannot be 0.");
+                }
 
                 // 0xFFD8 is the JPEG start-of-image marker.
                 if (ReadUShort() != 0xffd8)
