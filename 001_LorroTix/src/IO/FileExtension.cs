@@ -161,8 +161,9 @@ namespace LorroTix.IO
         /// <returns>A hash code for this instance, suitable for use in hashing algorithms and data structures like a hash table. </returns>
         public override int GetHashCode()
         {
-            // Uses the same string as Equals, so equal values hash alike.
-            return _extension.GetHashCode();
+            // Uses the same string as Equals, so equal values hash alike. default(FileExtension)
+            // has a null string and hashes to 0.
+            return _extension == null ? 0 : _extension.GetHashCode();
         }
 
         /// <summary>
