@@ -318,6 +318,11 @@ namespace LorroTix.Filters
 
 		private void OnFiltersCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
 		{
+			// A move keeps the filter in the group, so its tracking stays as it is.
+			if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Move)
+			{
+				return;
+			}
 			if (e.OldItems != null)
 			{
 				foreach (Filter filter in e.OldItems)
