@@ -203,8 +203,9 @@ namespace LorroTix.Filters
 			string[] words = SplitText(FilterText);
 			if (words.Length == 0)
 			{
-				_regex = null;
-				_useRegex = false;
+				// Text of spaces alone holds no word, so every item with text passes.
+				_regex = new Regex(".*");
+				_useRegex = true;
 				return;
 			}
 
@@ -317,6 +318,11 @@ namespace LorroTix.Filters
 
 		private void OnFiltersCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
 		{
+			// A move keeps the filter in the group, so its tracking stays as it is.
+			if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Move)
+			{
+				return;
+			}
 			if (e.OldItems != null)
 			{
 				foreach (Filter filter in e.OldItems)

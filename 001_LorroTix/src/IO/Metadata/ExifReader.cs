@@ -63,11 +63,6 @@ namespace LorroTix.IO.Metadata
                 throw new ArgumentNullException("stream");
             }
 
-            if (stream.Length == 0)
-            {
-                throw new ArgumentException("Stream length cannot be 0.");
-            }
-
             if (!stream.CanSeek)
             {
                 throw new InvalidOperationException("ExifReader requires a seekable stream.");
@@ -84,6 +79,12 @@ namespace LorroTix.IO.Metadata
             {
                 _stream = stream;
                 _reader = new BinaryReader(_stream);
+
+                // Checked inside the try, so an empty file opened by name is closed as well.
+                if (stream.Length == 0)
+                {
+                    throw new ArgumentException("Stream length cannot be 0.");
+                }
 
                 // 0xFFD8 is the JPEG start-of-image marker.
                 if (ReadUShort() != 0xffd8)
@@ -858,17 +859,16 @@ namespace LorroTix.IO.Metadata
             else
             {
                 // A 10-character string is parsed as a date only, e.g. "2010:05:17". Anything else
-                // must be exactly "yyyy:MM:dd HH:mm:ss". ParseExact throws FormatException for
-                // other text instead of returning false.
+                // must be exactly "yyyy:MM:dd HH:mm:ss". Other text returns false with
+                // DateTime.MinValue.
                 if (str.Length == 10)
                 {
-                    result = DateTime.ParseExact(str, "yyyy:MM:dd", System.Globalization.CultureInfo.InvariantCulture);
+                    return DateTime.TryParseExact(str, "yyyy:MM:dd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out result);
                 }
                 else
                 {
-                    result = DateTime.ParseExact(str, "yyyy:MM:dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    return DateTime.TryParseExact(str, "yyyy:MM:dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out result);
                 }
-                return true;
             }
         }
 
@@ -992,8 +992,8 @@ namespace LorroTix.IO.Metadata
                     if (value is string && ((string)value).Contains(':'))
                     {
                         // Turns strings shaped like "yyyy:MM:dd HH:mm:ss" into DateTime. Parts
-                        // that parse but are out of range, e.g. month 00, make the DateTime
-                        // constructor throw.
+                        // that parse but are out of range, e.g. the zeroed "0000:00:00 00:00:00",
+                        // leave the string as it is.
                         string[] line = ((string)value).Split(' ');
                         if (line.Length == 2)
                         {
@@ -1016,7 +1016,14 @@ namespace LorroTix.IO.Metadata
                                             int.TryParse(timings[1], out min) &&
                                             int.TryParse(timings[2], out sec))
                                         {
-                                            value = new DateTime(year, month, day, hour, min, sec);
+                                            try
+                                            {
+                                                value = new DateTime(year, month, day, hour, min, sec);
+                                            }
+                                            catch (ArgumentOutOfRangeException)
+                                            {
+                                                // The string is kept.
+                                            }
                                         }
                                     }
                                 }
