@@ -73,30 +73,35 @@ namespace Common.Infrastructure.Collections
             T item = null;
             int count = 0;
 
-            lock (_list)
+            while (true)
             {
-                count = _list.Count;
+                lock (_list)
+                {
+                    count = _list.Count;
+                }
+
+                if (count == 0)
+                {
+                    RaiseOnEmpty();
+                    _newWorkItemWaitHandler.WaitOne();
+                }
+
+                if (IsCompleted) return null;
+
+                lock (_list)
+                {
+                    // Another consumer may have taken the item that woke this one; wait again.
+                    if (_list.Count == 0) continue;
+					// Oldest item first, since the list keeps insertion order, and its key entry is
+					// removed with it.
+					item = _list[0];
+                    _list.RemoveAt(0);
+                    _keys.Remove(_keyExtractor(item));
+                    // Reset only once empty, so consumers still waiting see the items left.
+                    if (_list.Count == 0) _newWorkItemWaitHandler.Reset();
+                }
+                return item;
             }
-
-            if (count == 0)
-            {
-                RaiseOnEmpty();
-                _newWorkItemWaitHandler.WaitOne();
-            }
-
-            if (IsCompleted) return null;
-
-            lock (_list)
-            {
-				// Oldest item first, since the list keeps insertion order, and its key entry is
-				// removed with it.
-				item = _list[0];
-                _list.RemoveAt(0);
-                _keys.Remove(_keyExtractor(item));
-                _newWorkItemWaitHandler.Reset();
-            }
-            return item;
-
         }
         /// <summary>
         /// Waits like GetNext but leaves the first item queued.
@@ -106,25 +111,29 @@ namespace Common.Infrastructure.Collections
 			T item = null;
 			int count = 0;
 
-			lock (_list)
+			while (true)
 			{
-				count = _list.Count;
+				lock (_list)
+				{
+					count = _list.Count;
+				}
+
+				if (count == 0)
+				{
+					RaiseOnEmpty();
+					_newWorkItemWaitHandler.WaitOne();
+				}
+
+				if (IsCompleted) return null;
+
+				lock (_list)
+				{
+					// Another consumer may have taken the item that woke this one; wait again.
+					if (_list.Count == 0) continue;
+					item = _list[0];
+				}
+				return item;
 			}
-
-			if (count == 0)
-			{
-				RaiseOnEmpty();
-				_newWorkItemWaitHandler.WaitOne();
-			}
-
-            if (IsCompleted) return null;
-
-			lock (_list)
-			{
-				item = _list[0];
-			}
-			return item;
-
 		}
 
 		/// <summary>
@@ -136,7 +145,7 @@ namespace Common.Infrastructure.Collections
 			{
 				_list.Remove(item);
                 _keys.Remove(_keyExtractor(item));
-                _newWorkItemWaitHandler.Reset();
+                if (_list.Count == 0) _newWorkItemWaitHandler.Reset();
 			}
 		}
 

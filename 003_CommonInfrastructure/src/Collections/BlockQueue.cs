@@ -64,27 +64,32 @@ namespace Common.Infrastructure.Collections
             T item = null;
 			int count = 0;
 
-			lock (_list)
+			while (true)
 			{
-				count = _list.Count;
+				lock (_list)
+				{
+					count = _list.Count;
+				}
+
+				if (count == 0)
+				{
+					RaiseOnEmpty();
+					_newWorkItemWaitHandler.WaitOne();
+				}
+
+				// Once completed, GetNext returns null even if items are still queued.
+				if (IsCompleted) return null;
+
+				lock (_list)
+				{
+					// Another consumer may have taken the item that woke this one; wait again.
+					if (_list.Count == 0) continue;
+					item = _list.Dequeue();
+					// Reset only once empty, so consumers still waiting see the items left.
+					if (_list.Count == 0) _newWorkItemWaitHandler.Reset();
+				}
+				return item;
 			}
-
-			if (count == 0)
-			{
-				RaiseOnEmpty();
-				_newWorkItemWaitHandler.WaitOne();
-			}
-
-            // Once completed, GetNext returns null even if items are still queued.
-            if (IsCompleted) return null;
-
-			lock (_list)
-			{
-				item = _list.Dequeue();
-                _newWorkItemWaitHandler.Reset();
-			}
-			return item;
-
 		}
 
 		private void RaiseOnEmpty()

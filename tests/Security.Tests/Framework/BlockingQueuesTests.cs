@@ -62,5 +62,24 @@ namespace Security.Tests.Framework
             Assert.False(items.TryGetValue("b", out found));
             Assert.Equal(0, items.Count);
         }
+
+        [Fact]
+        public void ItemsLeftQueuedWakeATakerThatWasAboutToWait()
+        {
+            // OnEmpty runs on the taker just before it waits; there another taker takes one of two
+            // new items, and the one left must still wake the first taker.
+            var queue = new BlockQueue<string>();
+            queue.OnEmpty += () => { if (queue.Count == 0) { queue.Add("1"); queue.Add("2"); Assert.Equal("1", queue.GetNext()); } };
+            var taken = Task.Run(() => queue.GetNext());
+            var keyed = new BlockKeyCollection<string, string>(item => item);
+            keyed.OnEmpty += () => { if (keyed.Count == 0) { keyed.Add("a"); keyed.Add("b"); Assert.Equal("a", keyed.GetNext()); } };
+            var peeked = Task.Run(() => keyed.Peek());
+
+            bool done = taken.Wait(5000) && peeked.Wait(5000);
+            queue.IsCompleted = keyed.IsCompleted = true;
+            Assert.True(done);
+            Assert.Equal("2", taken.Result);
+            Assert.Equal("b", peeked.Result);
+        }
     }
 }
