@@ -18,10 +18,11 @@ namespace Zalvetor.Common.Utils.SQL
         public static IEnumerable<IDataRecord> ReadEnumerable(this IDbConnection connection, string sql)
         {
             // The same reader object is yielded for every row, so each record is only valid until
-            // the next MoveNext; copy values out before advancing.
-            var reader = ReaderExtensions.Read(connection, sql);
-            while(reader.Read())
-                yield return reader;            
+            // the next MoveNext; copy values out before advancing. The reader is disposed when
+            // enumeration finishes or the foreach is left early.
+            using (var reader = ReaderExtensions.Read(connection, sql))
+                while(reader.Read())
+                    yield return reader;            
         }
         
         public static string GetString(this IDataReader reader, string column)
@@ -32,9 +33,11 @@ namespace Zalvetor.Common.Utils.SQL
         
         public static void Execute(this IDbConnection connection, string sql)
         {
-            IDbCommand c = connection.CreateCommand();
-            c.CommandText = sql;
-            c.ExecuteNonQuery();
+            using (IDbCommand c = connection.CreateCommand())
+            {
+                c.CommandText = sql;
+                c.ExecuteNonQuery();
+            }
         }
         
         public static object GetValue(this IDataRecord record, string colName)
@@ -52,11 +55,13 @@ namespace Zalvetor.Common.Utils.SQL
         
         public static string ExecuteScalar(this IDbConnection connection, string sql)
         {
-            var c = connection.CreateCommand();
-            c.CommandText = sql;
-            // A null or DBNull first column is not handled here; a query returning no rows yields
-            // null and ToString then throws.
-            return c.ExecuteScalar().ToString();
+            using (var c = connection.CreateCommand())
+            {
+                c.CommandText = sql;
+                // A query returning no rows gives null; a DBNull first column gives "".
+                var value = c.ExecuteScalar();
+                return value == null ? null : value.ToString();
+            }
         }
 
     }

@@ -44,5 +44,18 @@ namespace Security.Tests.Sql
             Assert.Equal(DBNull.Value, row["note"]);
             db.Connection.Close();
         }
+
+        [Fact]
+        public void ReadRowsFreeTheConnectionAndAScalarWithNoRowIsNull()
+        {
+            using (var connection = new MySqlConnection(ConnectionString))
+            {
+                connection.Open();
+                Assert.Equal(new[] { 1 }, connection.ReadEnumerable("SELECT 1 AS n").Select(r => Convert.ToInt32(r["n"])).ToArray());
+                Assert.Equal(2, connection.ReadEnumerable("SELECT 2 UNION SELECT 3").Select(r => Convert.ToInt32(r.GetValue(0))).First());
+                Assert.Equal("4", connection.ExecuteScalar("SELECT 4"));
+                Assert.Null(connection.ExecuteScalar("SELECT 5 FROM DUAL WHERE 1 = 0"));
+            }
+        }
     }
 }
