@@ -22,10 +22,10 @@ namespace Zalvetor.PhoneFilter.Data.Localization
 		#region Constructors
 		static PathService()
         {
-            ApplicationDirectory = Environment.CurrentDirectory;
             ApplicationDataDirectory = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             var executingAssembly = Assembly.GetEntryAssembly();
             var executingAssemblyFileInfo = new FileInfo(executingAssembly.Location);
+            ApplicationDirectory = executingAssemblyFileInfo.DirectoryName;
 
             BaseApplicationDataDirectory = Path.Combine(ApplicationDataDirectory, ZALVETOR_DIRECTORY_NAME, UFED_PHONE_DETECTIVE_DIRECTORY_NAME);
         }
