@@ -81,9 +81,8 @@ namespace Common.Resources
             foreach (AssemblyResourceAttribute resourceAttribute in assembly.GetCustomAttributes(typeof(AssemblyResourceAttribute), false))
             {
                 Zalvetor.Logger.LoggerService.WriteDebug("Loading resources from Assembly: {0}", assembly.ManifestModule.ScopeName);
-                // For "Foo.dll" with name "Strings" the base name is "Foo.Strings"; assemblies
-                // whose module is not named ".dll" keep their extension in it.
-                var resourceManagerName = string.Format("{0}.{1}", assembly.ManifestModule.ScopeName.Replace(".dll", string.Empty), resourceAttribute.ResourceName);
+                // For "Foo.dll" or "Foo.exe" with name "Strings" the base name is "Foo.Strings".
+                var resourceManagerName = string.Format("{0}.{1}", System.IO.Path.GetFileNameWithoutExtension(assembly.ManifestModule.ScopeName), resourceAttribute.ResourceName);
                 AppendResources(new ResourceManager(resourceManagerName, assembly));
             }
         }
@@ -341,12 +340,12 @@ namespace Common.Resources
             if (_availableLanguages == null)
             {
                 // Without a main resource the first appended manager is searched, which is the
-                // built-in Properties.Resources from the static constructor; _neutralLanguage is
-                // then still null.
+                // built-in Properties.Resources from the static constructor, with English as its
+                // neutral language, as AppendMainResource takes by default.
                 if (_mainResource != null)
                     _availableLanguages = new List<CultureInfo>(GetResourceLanguages(_mainResource, _neutralLanguage)).ToArray();
                 else if (_resourManagers.Count > 0)
-                    _availableLanguages = new List<CultureInfo>(GetResourceLanguages(_resourManagers[0], _neutralLanguage)).ToArray();
+                    _availableLanguages = new List<CultureInfo>(GetResourceLanguages(_resourManagers[0], CultureInfo.GetCultureInfoByIetfLanguageTag("en"))).ToArray();
                 else
                     _availableLanguages = new CultureInfo[] { };
             }
@@ -422,7 +421,10 @@ namespace Common.Resources
                 // always include the neutral language of the resource manager in the results
                 // since it is treated as the 'default' language
                 if (cultureInfo.IetfLanguageTag == neutralLanguageIetfLanguageTag)
+                {
                     retVal.Add(cultureInfo);
+                    continue;
+                }
 
                 try
                 {
@@ -436,8 +438,6 @@ namespace Common.Resources
                     continue;
                 }
 
-                // The neutral language may already have been added above; if a satellite for it
-                // also exists it appears twice.
                 retVal.Add(cultureInfo);
             }
 
