@@ -70,6 +70,9 @@ namespace Zalvetor.PhoneFilter.Data.Definition
 		public void Clear()
 		{
 			_categories.Clear();
+			_itemsToQuestions.Clear();
+			_questions.Clear();
+			_galleryItems.Clear();
 		}
 
 		public bool Contains(QuestionCategory item)
@@ -127,7 +130,7 @@ namespace Zalvetor.PhoneFilter.Data.Definition
 		public int Add(object value)
 		{
 			Add((QuestionCategory)value);
-			return 0;
+			return _categories.Count - 1;
 		}
 
 		public bool Contains(object value)
