@@ -156,7 +156,6 @@ namespace Zalvetor.PhoneFilter.Data.Localization
 							catch (Exception ex)
 							{
 								LoggerService.WriteInfo(string.Format("ConfigService.GetSupportedLanguages(): {0} ", ex.StackTrace));
-								return res;
 							}
 
 							var entry = new LanguageEntry(code, name, image);
