@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading;
 using LorroTix;
 using LorroTix.Collections.Observables;
 using LorroTix.Collections.Specialized;
+using LorroTix.Collections.Weak;
 using LorroTix.Filters;
 using Xunit;
 
@@ -46,6 +50,14 @@ namespace Security.Tests.LorroTix
             Assert.Equal(new[] { "a", "d", "b" }, dictionary.Keys);
             Assert.Equal(new[] { 10, 4, 20 }, dictionary.Values);
             Assert.Throws<ArgumentException>(() => dictionary.Add("d", 5));
+        }
+
+        [Fact]
+        public void ListDictionaryRemovesOnlyMatchingPairs()
+        {
+            ICollection<KeyValuePair<string, int>> pairs = new ListDictionary<string, int> { { "a", 1 }, { "b", 2 }, { "c", 3 } };
+            Assert.False(pairs.Remove(new KeyValuePair<string, int>("a", 9)));
+            Assert.True(pairs.Remove(new KeyValuePair<string, int>("b", 2)));
         }
 
         [Fact]

@@ -326,8 +326,9 @@ namespace LorroTix.Collections.Specialized
 
         bool ICollection<KeyValuePair<TKey, TValue>>.Contains(KeyValuePair<TKey, TValue> item)
         {
-            // Matches on the key only; the pair's value is ignored.
-            return ContainsKey(item.Key);
+            // Matches only when the key is present and its stored value equals the pair's value.
+            TValue value;
+            return TryGetValue(item.Key, out value) && EqualityComparer<TValue>.Default.Equals(value, item.Value);
         }
 
         void ICollection<KeyValuePair<TKey, TValue>>.CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex)
@@ -353,8 +354,10 @@ namespace LorroTix.Collections.Specialized
 
         bool ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item)
         {
-            // Removes by key alone, whatever value the pair carries.
-            return Remove(item.Key);
+            // Removes the entry only when its stored value equals the pair's value.
+            TValue value;
+            return TryGetValue(item.Key, out value) && EqualityComparer<TValue>.Default.Equals(value, item.Value)
+                && Remove(item.Key);
         }
 
         void IDictionary.Add(Object key, Object value)
