@@ -53,11 +53,18 @@ namespace Security.Tests.LorroTix
         }
 
         [Fact]
-        public void ListDictionaryRemovesOnlyMatchingPairs()
+        public void ListDictionaryRemovesOnlyMatchingPairsAndLetsALoopChangeItThenBreak()
         {
             ICollection<KeyValuePair<string, int>> pairs = new ListDictionary<string, int> { { "a", 1 }, { "b", 2 }, { "c", 3 } };
             Assert.False(pairs.Remove(new KeyValuePair<string, int>("a", 9)));
             Assert.True(pairs.Remove(new KeyValuePair<string, int>("b", 2)));
+
+            var dictionary = (ListDictionary<string, int>)pairs;
+            foreach (var pair in dictionary) { dictionary.Remove(pair.Key); break; }
+            foreach (var key in dictionary.Keys) { dictionary[key] = 1; break; }
+            foreach (var value in dictionary.Values) { dictionary["d"] = value; break; }
+            Assert.Equal(new[] { "c", "d" }, dictionary.Keys);
+            Assert.Equal(new[] { 1, 1 }, dictionary.Values);
         }
 
         [Fact]

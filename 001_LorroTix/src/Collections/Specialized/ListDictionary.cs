@@ -475,8 +475,12 @@ namespace LorroTix.Collections.Specialized
 
             public void Dispose()
             {
-                // Dispose calls Reset, so disposing after the collection was changed throws.
-                Reset();
+                // Resets only an unchanged dictionary, so a loop that changes it and then breaks
+                // or throws is not failed again here.
+                if (_version == _list._version)
+                {
+                    Reset();
+                }
             }
             public System.Collections.DictionaryEntry Entry
             {
@@ -691,7 +695,10 @@ namespace LorroTix.Collections.Specialized
 
                 public void Dispose()
                 {
-                    Reset();
+                    if (_version == _list._version)
+                    {
+                        Reset();
+                    }
                 }
             }
         }
@@ -872,7 +879,10 @@ namespace LorroTix.Collections.Specialized
 
                 public void Dispose()
                 {
-                    Reset();
+                    if (_version == _list._version)
+                    {
+                        Reset();
+                    }
                 }
             }
         }
