@@ -68,6 +68,17 @@ namespace Security.Tests.LorroTix
         }
 
         [Fact]
+        public void WeakDictionariesRemoveOnlyMatchingPairs()
+        {
+            object value = new object(), other = new object();
+            var byValue = new WeakValueDictionary<string, object> { { "k", value } };
+            Assert.False(byValue.Remove(new KeyValuePair<string, object>("k", other)));
+            Assert.True(byValue.Remove(new KeyValuePair<string, object>("k", value)) && byValue.Count == 0);
+            GC.KeepAlive(value);
+            GC.KeepAlive(other);
+        }
+
+        [Fact]
         public void RangeComparisonsAndEqualityOperatorHoldWithNulls()
         {
             var range = new Range<string>("m", "c");

@@ -124,7 +124,16 @@ namespace LorroTix.Collections.Weak
 
 		public bool Remove(KeyValuePair<K, V> item)
 		{
-			return _internalDictionary.Remove(item.Key);
+			// Removes the entry only while its stored value is alive and equals the pair's value.
+			WeakValue weakValue;
+			if (!_internalDictionary.TryGetValue(item.Key, out weakValue))
+			{
+				return false;
+			}
+
+			object target = weakValue.Target;
+			return weakValue.IsAlive && object.Equals(target, item.Value)
+				&& _internalDictionary.Remove(new KeyValuePair<K, WeakValue>(item.Key, weakValue));
 		}
 
 		private void ScavangeLostKeys()
