@@ -27,8 +27,8 @@ namespace LorroTix.Collections.Weak
 		{
 			_internalDictionary.Add(key, new WeakValue(value));
 			// The finder is left unreferenced on purpose. Its finalizer runs after a collection
-			// and removes the key once the value is gone. Each Add or set makes one more finder
-			// for the key.
+			// and removes the key once the value is gone. Each Add, or set of a new key, makes the
+			// key's one finder.
 			new LostValueFinder(this, key);
 		}
 
@@ -220,8 +220,13 @@ namespace LorroTix.Collections.Weak
 			}
 			set
 			{
+				// A key already present keeps the finder made when it was added.
+				bool isNewKey = !_internalDictionary.ContainsKey(key);
 				_internalDictionary[key] = new WeakValue(value);
-				new LostValueFinder(this, key);
+				if (isNewKey)
+				{
+					new LostValueFinder(this, key);
+				}
 			}
 		}
 
