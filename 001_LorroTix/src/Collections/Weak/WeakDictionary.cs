@@ -171,7 +171,8 @@ namespace LorroTix.Collections.Weak
                     }
                     else
                     {
-                        _dictionary._internalDictionary.Remove(_key);
+                        // Removes only the dead wrapper it saw, not a value set for the key meanwhile.
+                        _dictionary._internalDictionary.Remove(new KeyValuePair<WeakKey, WeakValue>(_key, wv));
                     }
                 }
             }
@@ -419,7 +420,7 @@ namespace LorroTix.Collections.Weak
                     result = false;
                     value = default(V);
                     // an added bonus!  Remove invalid items here, as well, so as not to leak them.
-                    _internalDictionary.Remove(wk);
+                    _internalDictionary.Remove(new KeyValuePair<WeakKey, WeakValue>(wk, wv));
                 }
             }
             else
@@ -437,24 +438,25 @@ namespace LorroTix.Collections.Weak
         {
             // Unlike the enumerator, this prunes an entry when either its key or its value is
             // dead. Removal waits until the loop is done.
-            List<WeakKey> scavenged = null;
+            List<KeyValuePair<WeakKey, WeakValue>> scavenged = null;
             foreach (KeyValuePair<WeakKey, WeakValue> item in _internalDictionary)
             {
                 if (!(item.Key.IsAlive && item.Value.IsAlive))
                 {
                     if (scavenged == null)
                     {
-                        scavenged = new List<WeakKey>();
+                        scavenged = new List<KeyValuePair<WeakKey, WeakValue>>();
                     }
-                    scavenged.Add(item.Key);
+                    // Kept with its value, so a live value set for the key meanwhile is not removed.
+                    scavenged.Add(item);
                 }
             }
 
             if (scavenged != null)
             {
-                foreach (WeakKey key in scavenged)
+                foreach (KeyValuePair<WeakKey, WeakValue> entry in scavenged)
                 {
-                    _internalDictionary.Remove(key);
+                    _internalDictionary.Remove(entry);
                 }
             }
         }
@@ -493,7 +495,7 @@ namespace LorroTix.Collections.Weak
                 object wvt = wv.Target;
                 if (!wv.IsAlive)
                 {
-                    Remove(key);
+                    _internalDictionary.Remove(new KeyValuePair<WeakKey, WeakValue>(wk, wv));
                     throw new KeyNotFoundException();
                 }
 

@@ -81,7 +81,7 @@ namespace LorroTix.Collections.Weak
 
 		public IEnumerator<KeyValuePair<K, V>> GetEnumerator()
 		{
-			List<K> keysToRemove = null;
+			List<KeyValuePair<K, WeakValue>> keysToRemove = null;
 			foreach (var pair in _internalDictionary)
 			{
 				object target = pair.Value.Target;
@@ -94,10 +94,11 @@ namespace LorroTix.Collections.Weak
 					// Remove the key from the dictionary while we're at it...
 					if (keysToRemove == null)
 					{
-						keysToRemove = new List<K>();
+						keysToRemove = new List<KeyValuePair<K, WeakValue>>();
 					}
 
-					keysToRemove.Add(pair.Key);
+					// The dead wrapper is kept with its key, so a value set meanwhile is not removed.
+					keysToRemove.Add(pair);
 				}
 			}
 
@@ -105,9 +106,9 @@ namespace LorroTix.Collections.Weak
 			// leaves them in place.
 			if (keysToRemove != null)
 			{
-				foreach (var key in keysToRemove)
+				foreach (var entry in keysToRemove)
 				{
-					_internalDictionary.Remove(key);
+					_internalDictionary.Remove(entry);
 				}
 			}
 		}
@@ -138,25 +139,25 @@ namespace LorroTix.Collections.Weak
 
 		private void ScavangeLostKeys()
 		{
-			List<K> keysToRemove = null;
+			List<KeyValuePair<K, WeakValue>> keysToRemove = null;
 			foreach (var kvp in _internalDictionary)
 			{
 				if (!kvp.Value.IsAlive)
 				{
 					if (keysToRemove == null)
 					{
-						keysToRemove = new List<K>();
+						keysToRemove = new List<KeyValuePair<K, WeakValue>>();
 					}
 
-					keysToRemove.Add(kvp.Key);
+					keysToRemove.Add(kvp);
 				}
 			}
 
 			if (keysToRemove != null)
 			{
-				foreach (var key in keysToRemove)
+				foreach (var entry in keysToRemove)
 				{
-					_internalDictionary.Remove(key);
+					_internalDictionary.Remove(entry);
 				}
 			}
 		}
@@ -176,7 +177,8 @@ namespace LorroTix.Collections.Weak
 				{
 					exists = false;
 					value = null;
-					_internalDictionary.Remove(key);
+					// Removes only this dead wrapper, not a value set for the key meanwhile.
+					_internalDictionary.Remove(new KeyValuePair<K, WeakValue>(key, weakValue));
 				}
 			}
 			else
@@ -291,7 +293,8 @@ namespace LorroTix.Collections.Weak
 					}
 					else
 					{
-						_dictionary._internalDictionary.Remove(_key);
+						// Removes only the dead wrapper it saw, not a value set for the key meanwhile.
+						_dictionary._internalDictionary.Remove(new KeyValuePair<K, WeakValue>(_key, weakValue));
 					}
 				}
 			}
