@@ -68,12 +68,16 @@ namespace Security.Tests.LorroTix
         }
 
         [Fact]
-        public void WeakDictionariesRemoveOnlyMatchingPairs()
+        public void WeakDictionariesRemoveOnlyMatchingPairsAndHonourTheKeyComparer()
         {
             object value = new object(), other = new object();
             var byValue = new WeakValueDictionary<string, object> { { "k", value } };
             Assert.False(byValue.Remove(new KeyValuePair<string, object>("k", other)));
             Assert.True(byValue.Remove(new KeyValuePair<string, object>("k", value)) && byValue.Count == 0);
+
+            var byKey = new WeakDictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { "Key", value } };
+            Assert.True(byKey.ContainsKey("KEY") && byKey["kEY"] == value);
+            Assert.Throws<ArgumentException>(() => byKey.Add("KEY", other));
             GC.KeepAlive(value);
             GC.KeepAlive(other);
         }

@@ -18,6 +18,10 @@ namespace LorroTix.Collections.Weak
         /// </summary>
         private bool _finalized;
         private IDictionary<WeakKey, WeakValue> _internalDictionary;
+        /// <summary>
+        /// Null unless given; each WeakKey caches its key's hash from it.
+        /// </summary>
+        private IEqualityComparer<K> _comparer;
 
         public WeakDictionary()
         {
@@ -28,6 +32,7 @@ namespace LorroTix.Collections.Weak
 
         public WeakDictionary(IEqualityComparer<K> comparer)
         {
+            _comparer = comparer;
             _internalDictionary = new ConcurrentDictionary<WeakKey, WeakValue>(new WeakComparer(comparer));
         }
 
@@ -38,6 +43,7 @@ namespace LorroTix.Collections.Weak
 
         public WeakDictionary(int capacity, IEqualityComparer<K> comparer)
         {
+            _comparer = comparer;
             _internalDictionary = new ConcurrentDictionary<WeakKey, WeakValue>(DefaultConcurrencyLevel, capacity, new WeakComparer(comparer));
         }
 
@@ -52,13 +58,13 @@ namespace LorroTix.Collections.Weak
         }
 
         /// <summary>
-        /// A null key or value throws NullReferenceException, because both wrappers hash their
-        /// target in the constructor. A key equal to a stored key that is still alive throws as a
+        /// A null key or value throws, because both wrappers hash their target in the
+        /// constructor. A key equal to a stored key that is still alive throws as a
         /// duplicate.
         /// </summary>
         public void Add(K key, V value)
         {
-            WeakKey wk = new WeakKey(key);
+            WeakKey wk = new WeakKey(key, _comparer);
             WeakValue wv = new WeakValue(value);
             _internalDictionary.Add(wk, wv);
 
@@ -77,7 +83,7 @@ namespace LorroTix.Collections.Weak
         public bool Contains(KeyValuePair<K, V> item)
         {
             WeakValue wv;
-            bool result = _internalDictionary.TryGetValue(new WeakKey(item.Key), out wv);
+            bool result = _internalDictionary.TryGetValue(new WeakKey(item.Key, _comparer), out wv);
             // WeakValue.Equals checks the cached hash first and then calls item.Value.Equals on
             // the live target. A null or collected value never matches.
             return result && wv.Equals(item.Value);
@@ -237,8 +243,8 @@ namespace LorroTix.Collections.Weak
             }
 
             /// <summary>
-            /// Returns the hash cached from the key's own GetHashCode. The supplied comparer is
-            /// never asked for a hash.
+            /// Returns the hash the wrapper cached from the supplied comparer, or from the key's own
+            /// GetHashCode when none is given.
             /// </summary>
             public int GetHashCode(WeakKey obj)
             {
@@ -257,10 +263,10 @@ namespace LorroTix.Collections.Weak
         {
             private int _hashCode;
 
-            public WeakKey(K key)
+            public WeakKey(K key, IEqualityComparer<K> comparer)
                 : base(key, true)
             {
-                _hashCode = key.GetHashCode();
+                _hashCode = comparer == null ? key.GetHashCode() : comparer.GetHashCode(key);
             }
 
             // For the purposes of dictionary lookup, consider equals to mean the same as being a VALID weak reference to,
@@ -335,7 +341,7 @@ namespace LorroTix.Collections.Weak
         /// </summary>
         public bool ContainsKey(K key)
         {
-            return _internalDictionary.ContainsKey(new WeakKey(key));
+            return _internalDictionary.ContainsKey(new WeakKey(key, _comparer));
         }
 
         public void CopyTo(KeyValuePair<K, V>[] array, int arrayIndex)
@@ -386,13 +392,13 @@ namespace LorroTix.Collections.Weak
 
         public bool Remove(K key)
         {
-            return _internalDictionary.Remove(new WeakKey(key));
+            return _internalDictionary.Remove(new WeakKey(key, _comparer));
         }
 
         public bool Remove(KeyValuePair<K, V> item)
         {
             // Removes by key alone; the pair's value is not compared.
-            WeakKey wk = new WeakKey(item.Key);
+            WeakKey wk = new WeakKey(item.Key, _comparer);
             return _internalDictionary.Remove(wk);
         }
 
@@ -403,7 +409,7 @@ namespace LorroTix.Collections.Weak
 
         public bool TryGetValue(K key, out V value)
         {
-            WeakKey wk = new WeakKey(key);
+            WeakKey wk = new WeakKey(key, _comparer);
             WeakValue wv;
             bool result = _internalDictionary.TryGetValue(wk, out wv);
             if (result)
@@ -488,7 +494,7 @@ namespace LorroTix.Collections.Weak
             {
                 // Throws KeyNotFoundException when no live key matches. It also removes the entry
                 // and throws when the stored value has been collected.
-                WeakKey wk = new WeakKey(key);
+                WeakKey wk = new WeakKey(key, _comparer);
                 // Exceptions thrown by the underlying dictionary as the 
                 // result of wrong types should be allowed to propogate
                 WeakValue wv = _internalDictionary[wk];
@@ -506,7 +512,7 @@ namespace LorroTix.Collections.Weak
                 // Replaces the value of a matching live key. A dead stored key never matches, so
                 // setting an equal key then adds a separate entry while the dead one waits to be
                 // pruned.
-                WeakKey wk = new WeakKey(key);
+                WeakKey wk = new WeakKey(key, _comparer);
                 _internalDictionary[wk] = new WeakValue(value);
 
                 new LostKeyFinder(this, wk);
