@@ -78,6 +78,8 @@ namespace Security.Tests.LorroTix
             var byKey = new WeakDictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { "Key", value } };
             Assert.True(byKey.ContainsKey("KEY") && byKey["kEY"] == value);
             Assert.Throws<ArgumentException>(() => byKey.Add("KEY", other));
+            Assert.False(byKey.Remove(new KeyValuePair<string, object>("key", other)));
+            Assert.True(byKey.Remove(new KeyValuePair<string, object>("KEY", value)) && byKey.Count == 0);
             GC.KeepAlive(value);
             GC.KeepAlive(other);
         }

@@ -397,9 +397,11 @@ namespace LorroTix.Collections.Weak
 
         public bool Remove(KeyValuePair<K, V> item)
         {
-            // Removes by key alone; the pair's value is not compared.
+            // Removes the entry only while its stored value is alive and equals the pair's value.
             WeakKey wk = new WeakKey(item.Key, _comparer);
-            return _internalDictionary.Remove(wk);
+            WeakValue wv;
+            return _internalDictionary.TryGetValue(wk, out wv) && wv.Equals(item.Value)
+                && _internalDictionary.Remove(new KeyValuePair<WeakKey, WeakValue>(wk, wv));
         }
 
         IEnumerator IEnumerable.GetEnumerator()
