@@ -515,10 +515,15 @@ namespace LorroTix.Collections.Weak
                 // setting an equal key then adds a separate entry while the dead one waits to be
                 // pruned.
                 WeakKey wk = new WeakKey(key, _comparer);
+                // A key already present keeps its stored wrapper and the finders made for it.
+                bool isNewKey = !_internalDictionary.ContainsKey(wk);
                 _internalDictionary[wk] = new WeakValue(value);
 
-                new LostKeyFinder(this, wk);
-                new LostValueFinder(this, wk);
+                if (isNewKey)
+                {
+                    new LostKeyFinder(this, wk);
+                    new LostValueFinder(this, wk);
+                }
             }
         }
 
