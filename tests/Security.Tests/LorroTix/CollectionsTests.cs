@@ -85,6 +85,21 @@ namespace Security.Tests.LorroTix
         }
 
         [Fact]
+        public void WeakHashSetCountsAndEnumeratesNull()
+        {
+            foreach (var set in new[] { new WeakHashSet<string>(), new WeakHashSet<string>(StringComparer.OrdinalIgnoreCase) })
+            {
+                set.Add(null);
+                set.Add("kept");
+
+                Assert.Equal(2, set.Count);
+                var items = new List<string>();
+                foreach (var item in set) { items.Add(item); }
+                Assert.Equal(new[] { null, "kept" }, items.OrderBy(item => item));
+            }
+        }
+
+        [Fact]
         public void RangeComparisonsAndEqualityOperatorHoldWithNulls()
         {
             var range = new Range<string>("m", "c");

@@ -456,12 +456,13 @@ namespace LorroTix.Collections.Weak
 
             foreach (var item in this._set)
             {
-                // If an item from the set refers to an object that is still alive, then yield it.
-                if (item.IsAlive)
+                // If an item from the set is the null element or refers to an object that is still
+                // alive, then yield it.
+                if (item == null || item.IsAlive)
                 {
                     // The object can still be collected between IsAlive and Target, so a yielded
                     // item may be null.
-                    yield return item.Target;
+                    yield return item == null ? null : item.Target;
                 }
                 else
                 {
@@ -522,7 +523,8 @@ namespace LorroTix.Collections.Weak
             var scavenged = default(List<WeakReference<T>>);
             foreach (var item in this._set)
             {
-                if (!item.IsAlive)
+                // The null element's entry is a null wrapper and is kept.
+                if (item != null && !item.IsAlive)
                 {
                     if (scavenged == null)
                     {
