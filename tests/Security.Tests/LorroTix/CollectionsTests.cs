@@ -85,12 +85,18 @@ namespace Security.Tests.LorroTix
         }
 
         [Fact]
-        public void WeakHashSetCountsAndEnumeratesNull()
+        public void WeakHashSetCountsAndEnumeratesNullAndPrunesCollectedItems()
         {
             foreach (var set in new[] { new WeakHashSet<string>(), new WeakHashSet<string>(StringComparer.OrdinalIgnoreCase) })
             {
                 set.Add(null);
                 set.Add("kept");
+                // Added from a thread that then ends, so nothing keeps the item alive.
+                var thread = new Thread(() => set.Add(new string('x', 3)));
+                thread.Start();
+                thread.Join();
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
 
                 Assert.Equal(2, set.Count);
                 var items = new List<string>();

@@ -25,6 +25,11 @@ namespace LorroTix.Collections.Weak
         private readonly HashSet<WeakReference<T>> _set;
 
         /// <summary>
+        /// Null unless given; each wrapper caches its target's hash from it.
+        /// </summary>
+        private readonly IEqualityComparer<T> _comparer;
+
+        /// <summary>
         /// Initializes a new <see cref="WeakHashSet&lt;T&gt;"/> instance.
         /// </summary>
         public WeakHashSet()
@@ -49,6 +54,7 @@ namespace LorroTix.Collections.Weak
                 throw new ArgumentNullException("comparer");
             }
 
+            this._comparer = comparer;
             this._set = new HashSet<WeakReference<T>>(new WeakReferenceEqualityComparer(comparer));
         }
 
@@ -78,7 +84,7 @@ namespace LorroTix.Collections.Weak
                 }
                 else
                 {
-                    this._set.Add(new WeakReference<T>(item));
+                    this._set.Add(new WeakReference<T>(item, this._comparer));
                 }
             }
         }
@@ -108,6 +114,7 @@ namespace LorroTix.Collections.Weak
                 throw new ArgumentNullException("comparer");
             }
 
+            this._comparer = comparer;
             this._set = new HashSet<WeakReference<T>>(new WeakReferenceEqualityComparer(comparer));
             foreach (var item in items)
             {
@@ -117,7 +124,7 @@ namespace LorroTix.Collections.Weak
                 }
                 else
                 {
-                    this._set.Add(new WeakReference<T>(item));
+                    this._set.Add(new WeakReference<T>(item, this._comparer));
                 }
             }
         }
@@ -385,7 +392,7 @@ namespace LorroTix.Collections.Weak
         {
             // A null item gives a null wrapper, which matches only a stored null. Any other item
             // matches only a stored entry whose target is alive.
-            WeakReference<T> weakReference = WeakHashSet<T>.ConvertItem(item);
+            WeakReference<T> weakReference = this.ConvertItem(item);
 
             return this._set.Contains(weakReference);
         }
@@ -435,7 +442,7 @@ namespace LorroTix.Collections.Weak
         {
             // Matches the same way as Contains: null matches only a stored null, and passing an
             // item never reaches a dead entry.
-            WeakReference<T> weakReference = WeakHashSet<T>.ConvertItem(item);
+            WeakReference<T> weakReference = this.ConvertItem(item);
 
             return this._set.Remove(weakReference);
         }
@@ -493,13 +500,13 @@ namespace LorroTix.Collections.Weak
         /// Null maps to a null wrapper instead of throwing, since WeakReference&lt;T&gt; rejects
         /// null. This lets the set store and look up null.
         /// </summary>
-        private static WeakReference<T> ConvertItem(T item)
+        private WeakReference<T> ConvertItem(T item)
         {
             var convertedItem = default(WeakReference<T>);
 
             if (item != null)
             {
-                convertedItem = new WeakReference<T>(item);
+                convertedItem = new WeakReference<T>(item, this._comparer);
             }
 
             return convertedItem;
@@ -613,10 +620,10 @@ namespace LorroTix.Collections.Weak
                 if (!item.IsAlive)
                 {
                     //
-                    // In this case we have to return 0, in order to find all items that
-                    // are marked as having been deleted.  Yes, this will hurt performance.
+                    // In this case we return the hash the wrapper cached from its target, the one
+                    // it was stored under, so the pruning can still find and remove it.
                     //
-                    return 0;
+                    return item.GetHashCode();
                 }
 
                 // Because Target was read before IsAlive returned true, the supplied comparer only

@@ -1,11 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 
 namespace LorroTix.Collections.Weak
 {
     /// <summary>
     /// Typed wrapper over the non-generic WeakReference. It rejects null targets and caches the
-    /// target's hash at construction.
+    /// target's hash, from the given comparer when there is one, at construction.
     /// </summary>
     [DebuggerDisplay("{Target} - Is alive: {IsAlive}")]
     internal sealed class WeakReference<T>
@@ -14,7 +15,7 @@ namespace LorroTix.Collections.Weak
         private int _hashcode;
         private WeakReference _weakReference;
 
-        internal WeakReference(T target)
+        internal WeakReference(T target, IEqualityComparer<T> comparer)
         {
             if (target == null)
             {
@@ -28,7 +29,7 @@ namespace LorroTix.Collections.Weak
             // Cache the hashcode.  An important detail of this class is that we cache the value of the
             // target's hashcode because we still need it even when the weak reference has gone cold so that
             // we can purge it from any hash tables efficiently once we detect that it is cold.
-            this._hashcode = target.GetHashCode();
+            this._hashcode = comparer == null ? target.GetHashCode() : comparer.GetHashCode(target);
         }
 
         public override int GetHashCode()
