@@ -160,9 +160,9 @@ namespace LorroTix.Collections
 
         bool ICollection.IsSynchronized
         {
-            // Reports true although no lock is taken; only the wrapper's mutators are blocked, so
-            // writers holding the inner set can still change it.
-            get { return true; }
+            // No lock is taken; only the wrapper's mutators are blocked, so writers holding the
+            // inner set can still change it.
+            get { return false; }
         }
 
         object ICollection.SyncRoot
