@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading;
 using LorroTix;
 using LorroTix.Collections.Observables;
 using LorroTix.Collections.Specialized;
+using LorroTix.Collections.Weak;
 using LorroTix.Filters;
 using Xunit;
 
@@ -46,6 +50,59 @@ namespace Security.Tests.LorroTix
             Assert.Equal(new[] { "a", "d", "b" }, dictionary.Keys);
             Assert.Equal(new[] { 10, 4, 20 }, dictionary.Values);
             Assert.Throws<ArgumentException>(() => dictionary.Add("d", 5));
+        }
+
+        [Fact]
+        public void ListDictionaryRemovesOnlyMatchingPairsAndLetsALoopChangeItThenBreak()
+        {
+            ICollection<KeyValuePair<string, int>> pairs = new ListDictionary<string, int> { { "a", 1 }, { "b", 2 }, { "c", 3 } };
+            Assert.False(pairs.Remove(new KeyValuePair<string, int>("a", 9)));
+            Assert.True(pairs.Remove(new KeyValuePair<string, int>("b", 2)));
+
+            var dictionary = (ListDictionary<string, int>)pairs;
+            foreach (var pair in dictionary) { dictionary.Remove(pair.Key); break; }
+            foreach (var key in dictionary.Keys) { dictionary[key] = 1; break; }
+            foreach (var value in dictionary.Values) { dictionary["d"] = value; break; }
+            Assert.Equal(new[] { "c", "d" }, dictionary.Keys);
+            Assert.Equal(new[] { 1, 1 }, dictionary.Values);
+        }
+
+        [Fact]
+        public void WeakDictionariesRemoveOnlyMatchingPairsAndHonourTheKeyComparer()
+        {
+            object value = new object(), other = new object();
+            var byValue = new WeakValueDictionary<string, object> { { "k", value } };
+            Assert.False(byValue.Remove(new KeyValuePair<string, object>("k", other)));
+            Assert.True(byValue.Remove(new KeyValuePair<string, object>("k", value)) && byValue.Count == 0);
+
+            var byKey = new WeakDictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { "Key", value } };
+            Assert.True(byKey.ContainsKey("KEY") && byKey["kEY"] == value);
+            Assert.Throws<ArgumentException>(() => byKey.Add("KEY", other));
+            Assert.False(byKey.Remove(new KeyValuePair<string, object>("key", other)));
+            Assert.True(byKey.Remove(new KeyValuePair<string, object>("KEY", value)) && byKey.Count == 0);
+            GC.KeepAlive(value);
+            GC.KeepAlive(other);
+        }
+
+        [Fact]
+        public void WeakHashSetCountsAndEnumeratesNullAndPrunesCollectedItems()
+        {
+            foreach (var set in new[] { new WeakHashSet<string>(), new WeakHashSet<string>(StringComparer.OrdinalIgnoreCase) })
+            {
+                set.Add(null);
+                set.Add("kept");
+                // Added from a thread that then ends, so nothing keeps the item alive.
+                var thread = new Thread(() => set.Add(new string('x', 3)));
+                thread.Start();
+                thread.Join();
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+
+                Assert.Equal(2, set.Count);
+                var items = new List<string>();
+                foreach (var item in set) { items.Add(item); }
+                Assert.Equal(new[] { null, "kept" }, items.OrderBy(item => item));
+            }
         }
 
         [Fact]

@@ -326,8 +326,9 @@ namespace LorroTix.Collections.Specialized
 
         bool ICollection<KeyValuePair<TKey, TValue>>.Contains(KeyValuePair<TKey, TValue> item)
         {
-            // Matches on the key only; the pair's value is ignored.
-            return ContainsKey(item.Key);
+            // Matches only when the key is present and its stored value equals the pair's value.
+            TValue value;
+            return TryGetValue(item.Key, out value) && EqualityComparer<TValue>.Default.Equals(value, item.Value);
         }
 
         void ICollection<KeyValuePair<TKey, TValue>>.CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex)
@@ -353,8 +354,10 @@ namespace LorroTix.Collections.Specialized
 
         bool ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item)
         {
-            // Removes by key alone, whatever value the pair carries.
-            return Remove(item.Key);
+            // Removes the entry only when its stored value equals the pair's value.
+            TValue value;
+            return TryGetValue(item.Key, out value) && EqualityComparer<TValue>.Default.Equals(value, item.Value)
+                && Remove(item.Key);
         }
 
         void IDictionary.Add(Object key, Object value)
@@ -472,8 +475,12 @@ namespace LorroTix.Collections.Specialized
 
             public void Dispose()
             {
-                // Dispose calls Reset, so disposing after the collection was changed throws.
-                Reset();
+                // Resets only an unchanged dictionary, so a loop that changes it and then breaks
+                // or throws is not failed again here.
+                if (_version == _list._version)
+                {
+                    Reset();
+                }
             }
             public System.Collections.DictionaryEntry Entry
             {
@@ -688,7 +695,10 @@ namespace LorroTix.Collections.Specialized
 
                 public void Dispose()
                 {
-                    Reset();
+                    if (_version == _list._version)
+                    {
+                        Reset();
+                    }
                 }
             }
         }
@@ -869,7 +879,10 @@ namespace LorroTix.Collections.Specialized
 
                 public void Dispose()
                 {
-                    Reset();
+                    if (_version == _list._version)
+                    {
+                        Reset();
+                    }
                 }
             }
         }

@@ -18,6 +18,10 @@ namespace LorroTix.Collections.Weak
         /// </summary>
         private bool _finalized;
         private IDictionary<WeakKey, WeakValue> _internalDictionary;
+        /// <summary>
+        /// Null unless given; each WeakKey caches its key's hash from it.
+        /// </summary>
+        private IEqualityComparer<K> _comparer;
 
         public WeakDictionary()
         {
@@ -28,6 +32,7 @@ namespace LorroTix.Collections.Weak
 
         public WeakDictionary(IEqualityComparer<K> comparer)
         {
+            _comparer = comparer;
             _internalDictionary = new ConcurrentDictionary<WeakKey, WeakValue>(new WeakComparer(comparer));
         }
 
@@ -38,6 +43,7 @@ namespace LorroTix.Collections.Weak
 
         public WeakDictionary(int capacity, IEqualityComparer<K> comparer)
         {
+            _comparer = comparer;
             _internalDictionary = new ConcurrentDictionary<WeakKey, WeakValue>(DefaultConcurrencyLevel, capacity, new WeakComparer(comparer));
         }
 
@@ -52,13 +58,13 @@ namespace LorroTix.Collections.Weak
         }
 
         /// <summary>
-        /// A null key or value throws NullReferenceException, because both wrappers hash their
-        /// target in the constructor. A key equal to a stored key that is still alive throws as a
+        /// A null key or value throws, because both wrappers hash their target in the
+        /// constructor. A key equal to a stored key that is still alive throws as a
         /// duplicate.
         /// </summary>
         public void Add(K key, V value)
         {
-            WeakKey wk = new WeakKey(key);
+            WeakKey wk = new WeakKey(key, _comparer);
             WeakValue wv = new WeakValue(value);
             _internalDictionary.Add(wk, wv);
 
@@ -77,7 +83,7 @@ namespace LorroTix.Collections.Weak
         public bool Contains(KeyValuePair<K, V> item)
         {
             WeakValue wv;
-            bool result = _internalDictionary.TryGetValue(new WeakKey(item.Key), out wv);
+            bool result = _internalDictionary.TryGetValue(new WeakKey(item.Key, _comparer), out wv);
             // WeakValue.Equals checks the cached hash first and then calls item.Value.Equals on
             // the live target. A null or collected value never matches.
             return result && wv.Equals(item.Value);
@@ -171,7 +177,8 @@ namespace LorroTix.Collections.Weak
                     }
                     else
                     {
-                        _dictionary._internalDictionary.Remove(_key);
+                        // Removes only the dead wrapper it saw, not a value set for the key meanwhile.
+                        _dictionary._internalDictionary.Remove(new KeyValuePair<WeakKey, WeakValue>(_key, wv));
                     }
                 }
             }
@@ -236,8 +243,8 @@ namespace LorroTix.Collections.Weak
             }
 
             /// <summary>
-            /// Returns the hash cached from the key's own GetHashCode. The supplied comparer is
-            /// never asked for a hash.
+            /// Returns the hash the wrapper cached from the supplied comparer, or from the key's own
+            /// GetHashCode when none is given.
             /// </summary>
             public int GetHashCode(WeakKey obj)
             {
@@ -256,10 +263,10 @@ namespace LorroTix.Collections.Weak
         {
             private int _hashCode;
 
-            public WeakKey(K key)
+            public WeakKey(K key, IEqualityComparer<K> comparer)
                 : base(key, true)
             {
-                _hashCode = key.GetHashCode();
+                _hashCode = comparer == null ? key.GetHashCode() : comparer.GetHashCode(key);
             }
 
             // For the purposes of dictionary lookup, consider equals to mean the same as being a VALID weak reference to,
@@ -334,7 +341,7 @@ namespace LorroTix.Collections.Weak
         /// </summary>
         public bool ContainsKey(K key)
         {
-            return _internalDictionary.ContainsKey(new WeakKey(key));
+            return _internalDictionary.ContainsKey(new WeakKey(key, _comparer));
         }
 
         public void CopyTo(KeyValuePair<K, V>[] array, int arrayIndex)
@@ -385,14 +392,16 @@ namespace LorroTix.Collections.Weak
 
         public bool Remove(K key)
         {
-            return _internalDictionary.Remove(new WeakKey(key));
+            return _internalDictionary.Remove(new WeakKey(key, _comparer));
         }
 
         public bool Remove(KeyValuePair<K, V> item)
         {
-            // Removes by key alone; the pair's value is not compared.
-            WeakKey wk = new WeakKey(item.Key);
-            return _internalDictionary.Remove(wk);
+            // Removes the entry only while its stored value is alive and equals the pair's value.
+            WeakKey wk = new WeakKey(item.Key, _comparer);
+            WeakValue wv;
+            return _internalDictionary.TryGetValue(wk, out wv) && wv.Equals(item.Value)
+                && _internalDictionary.Remove(new KeyValuePair<WeakKey, WeakValue>(wk, wv));
         }
 
         IEnumerator IEnumerable.GetEnumerator()
@@ -402,7 +411,7 @@ namespace LorroTix.Collections.Weak
 
         public bool TryGetValue(K key, out V value)
         {
-            WeakKey wk = new WeakKey(key);
+            WeakKey wk = new WeakKey(key, _comparer);
             WeakValue wv;
             bool result = _internalDictionary.TryGetValue(wk, out wv);
             if (result)
@@ -419,7 +428,7 @@ namespace LorroTix.Collections.Weak
                     result = false;
                     value = default(V);
                     // an added bonus!  Remove invalid items here, as well, so as not to leak them.
-                    _internalDictionary.Remove(wk);
+                    _internalDictionary.Remove(new KeyValuePair<WeakKey, WeakValue>(wk, wv));
                 }
             }
             else
@@ -437,24 +446,25 @@ namespace LorroTix.Collections.Weak
         {
             // Unlike the enumerator, this prunes an entry when either its key or its value is
             // dead. Removal waits until the loop is done.
-            List<WeakKey> scavenged = null;
+            List<KeyValuePair<WeakKey, WeakValue>> scavenged = null;
             foreach (KeyValuePair<WeakKey, WeakValue> item in _internalDictionary)
             {
                 if (!(item.Key.IsAlive && item.Value.IsAlive))
                 {
                     if (scavenged == null)
                     {
-                        scavenged = new List<WeakKey>();
+                        scavenged = new List<KeyValuePair<WeakKey, WeakValue>>();
                     }
-                    scavenged.Add(item.Key);
+                    // Kept with its value, so a live value set for the key meanwhile is not removed.
+                    scavenged.Add(item);
                 }
             }
 
             if (scavenged != null)
             {
-                foreach (WeakKey key in scavenged)
+                foreach (KeyValuePair<WeakKey, WeakValue> entry in scavenged)
                 {
-                    _internalDictionary.Remove(key);
+                    _internalDictionary.Remove(entry);
                 }
             }
         }
@@ -486,14 +496,14 @@ namespace LorroTix.Collections.Weak
             {
                 // Throws KeyNotFoundException when no live key matches. It also removes the entry
                 // and throws when the stored value has been collected.
-                WeakKey wk = new WeakKey(key);
+                WeakKey wk = new WeakKey(key, _comparer);
                 // Exceptions thrown by the underlying dictionary as the 
                 // result of wrong types should be allowed to propogate
                 WeakValue wv = _internalDictionary[wk];
                 object wvt = wv.Target;
                 if (!wv.IsAlive)
                 {
-                    Remove(key);
+                    _internalDictionary.Remove(new KeyValuePair<WeakKey, WeakValue>(wk, wv));
                     throw new KeyNotFoundException();
                 }
 
@@ -504,11 +514,16 @@ namespace LorroTix.Collections.Weak
                 // Replaces the value of a matching live key. A dead stored key never matches, so
                 // setting an equal key then adds a separate entry while the dead one waits to be
                 // pruned.
-                WeakKey wk = new WeakKey(key);
+                WeakKey wk = new WeakKey(key, _comparer);
+                // A key already present keeps its stored wrapper and the finders made for it.
+                bool isNewKey = !_internalDictionary.ContainsKey(wk);
                 _internalDictionary[wk] = new WeakValue(value);
 
-                new LostKeyFinder(this, wk);
-                new LostValueFinder(this, wk);
+                if (isNewKey)
+                {
+                    new LostKeyFinder(this, wk);
+                    new LostValueFinder(this, wk);
+                }
             }
         }
 

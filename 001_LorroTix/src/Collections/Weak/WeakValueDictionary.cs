@@ -27,8 +27,8 @@ namespace LorroTix.Collections.Weak
 		{
 			_internalDictionary.Add(key, new WeakValue(value));
 			// The finder is left unreferenced on purpose. Its finalizer runs after a collection
-			// and removes the key once the value is gone. Each Add or set makes one more finder
-			// for the key.
+			// and removes the key once the value is gone. Each Add, or set of a new key, makes the
+			// key's one finder.
 			new LostValueFinder(this, key);
 		}
 
@@ -81,7 +81,7 @@ namespace LorroTix.Collections.Weak
 
 		public IEnumerator<KeyValuePair<K, V>> GetEnumerator()
 		{
-			List<K> keysToRemove = null;
+			List<KeyValuePair<K, WeakValue>> keysToRemove = null;
 			foreach (var pair in _internalDictionary)
 			{
 				object target = pair.Value.Target;
@@ -94,10 +94,11 @@ namespace LorroTix.Collections.Weak
 					// Remove the key from the dictionary while we're at it...
 					if (keysToRemove == null)
 					{
-						keysToRemove = new List<K>();
+						keysToRemove = new List<KeyValuePair<K, WeakValue>>();
 					}
 
-					keysToRemove.Add(pair.Key);
+					// The dead wrapper is kept with its key, so a value set meanwhile is not removed.
+					keysToRemove.Add(pair);
 				}
 			}
 
@@ -105,9 +106,9 @@ namespace LorroTix.Collections.Weak
 			// leaves them in place.
 			if (keysToRemove != null)
 			{
-				foreach (var key in keysToRemove)
+				foreach (var entry in keysToRemove)
 				{
-					_internalDictionary.Remove(key);
+					_internalDictionary.Remove(entry);
 				}
 			}
 		}
@@ -124,30 +125,39 @@ namespace LorroTix.Collections.Weak
 
 		public bool Remove(KeyValuePair<K, V> item)
 		{
-			return _internalDictionary.Remove(item.Key);
+			// Removes the entry only while its stored value is alive and equals the pair's value.
+			WeakValue weakValue;
+			if (!_internalDictionary.TryGetValue(item.Key, out weakValue))
+			{
+				return false;
+			}
+
+			object target = weakValue.Target;
+			return weakValue.IsAlive && object.Equals(target, item.Value)
+				&& _internalDictionary.Remove(new KeyValuePair<K, WeakValue>(item.Key, weakValue));
 		}
 
 		private void ScavangeLostKeys()
 		{
-			List<K> keysToRemove = null;
+			List<KeyValuePair<K, WeakValue>> keysToRemove = null;
 			foreach (var kvp in _internalDictionary)
 			{
 				if (!kvp.Value.IsAlive)
 				{
 					if (keysToRemove == null)
 					{
-						keysToRemove = new List<K>();
+						keysToRemove = new List<KeyValuePair<K, WeakValue>>();
 					}
 
-					keysToRemove.Add(kvp.Key);
+					keysToRemove.Add(kvp);
 				}
 			}
 
 			if (keysToRemove != null)
 			{
-				foreach (var key in keysToRemove)
+				foreach (var entry in keysToRemove)
 				{
-					_internalDictionary.Remove(key);
+					_internalDictionary.Remove(entry);
 				}
 			}
 		}
@@ -167,7 +177,8 @@ namespace LorroTix.Collections.Weak
 				{
 					exists = false;
 					value = null;
-					_internalDictionary.Remove(key);
+					// Removes only this dead wrapper, not a value set for the key meanwhile.
+					_internalDictionary.Remove(new KeyValuePair<K, WeakValue>(key, weakValue));
 				}
 			}
 			else
@@ -211,8 +222,13 @@ namespace LorroTix.Collections.Weak
 			}
 			set
 			{
+				// A key already present keeps the finder made when it was added.
+				bool isNewKey = !_internalDictionary.ContainsKey(key);
 				_internalDictionary[key] = new WeakValue(value);
-				new LostValueFinder(this, key);
+				if (isNewKey)
+				{
+					new LostValueFinder(this, key);
+				}
 			}
 		}
 
@@ -277,7 +293,8 @@ namespace LorroTix.Collections.Weak
 					}
 					else
 					{
-						_dictionary._internalDictionary.Remove(_key);
+						// Removes only the dead wrapper it saw, not a value set for the key meanwhile.
+						_dictionary._internalDictionary.Remove(new KeyValuePair<K, WeakValue>(_key, weakValue));
 					}
 				}
 			}
