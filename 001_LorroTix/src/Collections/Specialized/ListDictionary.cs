@@ -354,10 +354,8 @@ namespace LorroTix.Collections.Specialized
 
         bool ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item)
         {
-            // Removes the entry only when its stored value equals the pair's value.
-            TValue value;
-            return TryGetValue(item.Key, out value) && EqualityComparer<TValue>.Default.Equals(value, item.Value)
-                && Remove(item.Key);
+            // Removes the entry only when it holds the pair, as Contains matches it.
+            return ((ICollection<KeyValuePair<TKey, TValue>>)this).Contains(item) && Remove(item.Key);
         }
 
         void IDictionary.Add(Object key, Object value)
