@@ -1,5 +1,5 @@
 // Stand-in for the HASP run-time API (namespace Aladdin.HASP), which no package registry serves.
-// It holds only the members that 013_SafeNet calls. No key is ever found: log-in and GetInfo
+// It holds only the members that SafeNet calls. No key is ever found: log-in and GetInfo
 // answer HaspNotFound, and no session is ever opened.
 using System;
 

@@ -1,5 +1,5 @@
 // Stand-in for the Sentinel admin API (namespace SafeNet.Sentinel), which no package registry
-// serves. It holds only the members that 013_SafeNet calls. No licence manager is ever reached:
+// serves. It holds only the members that SafeNet calls. No licence manager is ever reached:
 // every call answers LmNotFound and leaves the reply text as it was.
 using System;
 
