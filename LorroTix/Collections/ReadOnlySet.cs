@@ -53,38 +53,32 @@ namespace LorroTix.Collections
 
         public bool IsProperSubsetOf(IEnumerable<TItem> other)
         {
-            var set = _set;
-            return set.IsProperSubsetOf(other);
+            return _set.IsProperSubsetOf(other);
         }
 
         public bool IsProperSupersetOf(IEnumerable<TItem> other)
         {
-            var set = _set;
-            return set.IsProperSupersetOf(other);
+            return _set.IsProperSupersetOf(other);
         }
 
         public bool IsSubsetOf(IEnumerable<TItem> other)
         {
-            var set = _set;
-            return set.IsSubsetOf(other);
+            return _set.IsSubsetOf(other);
         }
 
         public bool IsSupersetOf(IEnumerable<TItem> other)
         {
-            var set = _set;
-            return set.IsSupersetOf(other);
+            return _set.IsSupersetOf(other);
         }
 
         public bool Overlaps(IEnumerable<TItem> other)
         {
-            var set = _set;
-            return set.Overlaps(other);
+            return _set.Overlaps(other);
         }
 
         public bool SetEquals(IEnumerable<TItem> other)
         {
-            var set = _set;
-            return set.SetEquals(other);
+            return _set.SetEquals(other);
         }
 
         void ISet<TItem>.SymmetricExceptWith(IEnumerable<TItem> other)
@@ -109,14 +103,12 @@ namespace LorroTix.Collections
 
         public bool Contains(TItem item)
         {
-            var set = _set;
-            return set.Contains(item);
+            return _set.Contains(item);
         }
 
         public void CopyTo(TItem[] array, int arrayIndex)
         {
-            var set = _set;
-            set.CopyTo(array, arrayIndex);
+            _set.CopyTo(array, arrayIndex);
         }
 
         /// <summary>
@@ -137,20 +129,17 @@ namespace LorroTix.Collections
 
         public IEnumerator<TItem> GetEnumerator()
         {
-            var set = _set;
-            return set.GetEnumerator();
+            return _set.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            var set = _set;
-            return set.GetEnumerator();
+            return _set.GetEnumerator();
         }
 
         void ICollection.CopyTo(Array array, int index)
         {
-            var set = _set;
-            set.CopyTo(array, index);
+            _set.CopyTo(array, index);
         }
 
         int ICollection.Count
@@ -175,8 +164,7 @@ namespace LorroTix.Collections
         /// </summary>
         void ISerializable.GetObjectData(SerializationInfo info, StreamingContext context)
         {
-            var set = _set;
-            set.GetObjectData(info, context);
+            _set.GetObjectData(info, context);
         }
 
         /// <summary>
@@ -184,8 +172,7 @@ namespace LorroTix.Collections
         /// </summary>
         void IDeserializationCallback.OnDeserialization(object sender)
         {
-            var set = _set;
-            set.OnDeserialization(sender);
+            _set.OnDeserialization(sender);
         }
 
 
