@@ -91,7 +91,7 @@ namespace LorroTix.Collections.Weak
 
         public IEnumerator<T> GetEnumerator()
         {
-            List<int> result = null;
+            List<int> deadIndexes = null;
             for (int i = 0; i < _innerList.Count; i++)
             {
                 // Cleaning not-alive references
@@ -104,15 +104,15 @@ namespace LorroTix.Collections.Weak
                     yield return (T)tempTarget;
                 else
                 {
-                    if (result == null) result = new List<int>();
-                    result.Add(i);
+                    if (deadIndexes == null) deadIndexes = new List<int>();
+                    deadIndexes.Add(i);
                 }
             }
             // Pruning runs only when enumeration reaches the end; removing from the highest index
             // down keeps the earlier indexes valid.
-            if (result != null)
-                for (int i = result.Count - 1; i >= 0; i--)
-                    _innerList.RemoveAt(result[i]);
+            if (deadIndexes != null)
+                for (int i = deadIndexes.Count - 1; i >= 0; i--)
+                    _innerList.RemoveAt(deadIndexes[i]);
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -363,10 +363,10 @@ namespace LorroTix.Collections.Weak
             List<WeakKey> scavanged = null;
             foreach (KeyValuePair<WeakKey, WeakValue> item in _internalDictionary)
             {
-                object kt = item.Key.Target;
-                if (kt != null)
+                object keyTarget = item.Key.Target;
+                if (keyTarget != null)
                 {
-                    yield return new KeyValuePair<K, V>((K)kt, (V)item.Value.Target);
+                    yield return new KeyValuePair<K, V>((K)keyTarget, (V)item.Value.Target);
                 }
                 else // Collect keys & remove at end to avoid changing underlying internal
                 // collection while enumerating (changing while enumerating
@@ -418,10 +418,10 @@ namespace LorroTix.Collections.Weak
             {
                 // Target is copied into a local before IsAlive is tested, so the strong local
                 // keeps the value reachable up to the cast.
-                object wvt = wv.Target;
+                object valueTarget = wv.Target;
                 if (wv.IsAlive)
                 {
-                    value = (V)wvt;
+                    value = (V)valueTarget;
                 }
                 else
                 {
@@ -500,14 +500,14 @@ namespace LorroTix.Collections.Weak
                 // Exceptions thrown by the underlying dictionary as the 
                 // result of wrong types should be allowed to propogate
                 WeakValue wv = _internalDictionary[wk];
-                object wvt = wv.Target;
+                object valueTarget = wv.Target;
                 if (!wv.IsAlive)
                 {
                     _internalDictionary.Remove(new KeyValuePair<WeakKey, WeakValue>(wk, wv));
                     throw new KeyNotFoundException();
                 }
 
-                return (V)wvt;
+                return (V)valueTarget;
             }
             set
             {
@@ -536,10 +536,10 @@ namespace LorroTix.Collections.Weak
                 List<K> goodKeys = new List<K>();
                 foreach (KeyValuePair<WeakKey, WeakValue> item in _internalDictionary)
                 {
-                    object k = item.Key.Target;
-                    if (k != null && item.Value.IsAlive)
+                    object keyTarget = item.Key.Target;
+                    if (keyTarget != null && item.Value.IsAlive)
                     {
-                        goodKeys.Add((K)k);
+                        goodKeys.Add((K)keyTarget);
                     }
                 }
                 return goodKeys;
@@ -555,10 +555,10 @@ namespace LorroTix.Collections.Weak
                 List<V> goodValues = new List<V>(_internalDictionary.Count);
                 foreach (KeyValuePair<WeakKey, WeakValue> item in _internalDictionary)
                 {
-                    object v = item.Value.Target;
+                    object valueTarget = item.Value.Target;
                     if (item.Value.IsAlive && item.Key.IsAlive)
                     {
-                        goodValues.Add((V)v);
+                        goodValues.Add((V)valueTarget);
                     }
                 }
                 return goodValues;

@@ -616,7 +616,7 @@ namespace LorroTix.Collections.Weak
                     return 0;
                 }
 
-                var convertedItem = item.Target;
+                var target = item.Target;
                 if (!item.IsAlive)
                 {
                     //
@@ -630,16 +630,16 @@ namespace LorroTix.Collections.Weak
                 // ever sees a non-null target here.
                 if (this._underlyingComparer != null)
                 {
-                    return this._underlyingComparer.GetHashCode(convertedItem);
+                    return this._underlyingComparer.GetHashCode(target);
                 }
                 else
                 {
-                    if (convertedItem == null)
+                    if (target == null)
                     {
                         return 0;
                     }
 
-                    return convertedItem.GetHashCode();
+                    return target.GetHashCode();
                 }
             }
         }
