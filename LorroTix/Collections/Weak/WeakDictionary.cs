@@ -406,7 +406,7 @@ namespace LorroTix.Collections.Weak
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return (IEnumerator)this.GetEnumerator();
+            return this.GetEnumerator();
         }
 
         public bool TryGetValue(K key, out V value)

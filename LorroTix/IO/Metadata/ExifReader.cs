@@ -616,7 +616,7 @@ namespace LorroTix.IO.Metadata
                     if (comps == 1)
                     {
                         // This can be an [0 - 65535] number
-                        result = (T)ConvertValue(tagId, (ushort)ToUShort(data));
+                        result = (T)ConvertValue(tagId, ToUShort(data));
                     }
                     else
                     {
