@@ -178,9 +178,9 @@ namespace LorroTix.IO.Metadata
         /// <returns></returns>
         private string ReadString(int chars)
         {
-            byte[] tagIDString = ReadBytes(chars);
+            byte[] stringBytes = ReadBytes(chars);
 
-            return Encoding.UTF8.GetString(tagIDString, 0, tagIDString.Length);
+            return Encoding.UTF8.GetString(stringBytes, 0, stringBytes.Length);
         }
 
         /// <summary>
@@ -386,11 +386,11 @@ namespace LorroTix.IO.Metadata
             // One scratch buffer is reused. It is refilled before each converter call, so an
             // in-place reversal never carries into the next element. Trailing bytes that do not
             // fill a whole element are dropped; for example, 7 bytes of ushort give 3 elements.
-            byte[] b = new byte[elementLengthBytes];
+            byte[] elementBytes = new byte[elementLengthBytes];
             for (int i = 0; i < data.Length / elementLengthBytes; i++)
             {
-                Array.Copy(data, i * elementLengthBytes, b, 0, elementLengthBytes);
-                ret.SetValue(converter(b), i);
+                Array.Copy(data, i * elementLengthBytes, elementBytes, 0, elementLengthBytes);
+                ret.SetValue(converter(elementBytes), i);
             }
 
             return ret;
@@ -442,10 +442,10 @@ namespace LorroTix.IO.Metadata
 
             // The position left by ReadToExifStart matters here. The order is the length field,
             // "Exif", two zero bytes, then the TIFF header.
-            ushort padCataler = ReadUShort();
+            ushort padding = ReadUShort();
 
             // EXIF section must end with two 0 bytes
-            if (padCataler != 0)
+            if (padding != 0)
             {
                 if (throwOnExifError)
                 {
@@ -1000,21 +1000,21 @@ namespace LorroTix.IO.Metadata
                             string date = line[0];
                             string time = line[1];
 
-                            string[] dattings = date.Split(':');
-                            if (dattings.Length == 3)
+                            string[] dateParts = date.Split(':');
+                            if (dateParts.Length == 3)
                             {
                                 int year, day, month;
-                                if (int.TryParse(dattings[0], out year) &&
-                                    int.TryParse(dattings[1], out month) &&
-                                    int.TryParse(dattings[2], out day))
+                                if (int.TryParse(dateParts[0], out year) &&
+                                    int.TryParse(dateParts[1], out month) &&
+                                    int.TryParse(dateParts[2], out day))
                                 {
-                                    string[] timings = time.Split(':');
-                                    if (timings.Length == 3)
+                                    string[] timeParts = time.Split(':');
+                                    if (timeParts.Length == 3)
                                     {
                                         int hour, min, sec;
-                                        if (int.TryParse(timings[0], out hour) &&
-                                            int.TryParse(timings[1], out min) &&
-                                            int.TryParse(timings[2], out sec))
+                                        if (int.TryParse(timeParts[0], out hour) &&
+                                            int.TryParse(timeParts[1], out min) &&
+                                            int.TryParse(timeParts[2], out sec))
                                         {
                                             try
                                             {
@@ -1062,20 +1062,20 @@ namespace LorroTix.IO.Metadata
                 return null;
             }
 
-            uint ifd1Offset;
-            if (!GetTagValue(_ifd1Catalog, (ushort)ExifTags.ThumbOffset, out ifd1Offset))
+            uint thumbnailOffset;
+            if (!GetTagValue(_ifd1Catalog, (ushort)ExifTags.ThumbOffset, out thumbnailOffset))
             {
                 return null;
             }
 
-            uint ifd1JpegsizeOffset;
-            if (!GetTagValue(_ifd1Catalog, (ushort)ExifTags.ThumbSize, out ifd1JpegsizeOffset))
+            uint thumbnailSize;
+            if (!GetTagValue(_ifd1Catalog, (ushort)ExifTags.ThumbSize, out thumbnailSize))
             {
                 return null;
             }
 
             // Scans forward from this position for the first FF D8 start-of-image pair.
-            _stream.Position = ifd1Offset;
+            _stream.Position = thumbnailOffset;
             int currentByte;
             int prevByte = -1;
             while ((currentByte = _stream.ReadByte()) != -1)
@@ -1097,17 +1097,17 @@ namespace LorroTix.IO.Metadata
             _stream.Position -= 2;
 
             // The thumbnail must fit within the remaining part of the stream.
-            if (ifd1JpegsizeOffset > _stream.Length - _stream.Position)
+            if (thumbnailSize > _stream.Length - _stream.Position)
             {
                 return null;
             }
 
             // Read thumbnail bytes to buffer:
-            byte[] thumbnailBytes = new byte[ifd1JpegsizeOffset];
-            _stream.Read(thumbnailBytes, 0, (int)ifd1JpegsizeOffset);
+            byte[] thumbnailBytes = new byte[thumbnailSize];
+            _stream.Read(thumbnailBytes, 0, (int)thumbnailSize);
 
             // Skip any trailing 0xFF bytes at the end of the buffer:
-            int ix = (int)ifd1JpegsizeOffset - 1;
+            int ix = (int)thumbnailSize - 1;
             while (ix > 0 && thumbnailBytes[ix] == 0xFF) ix--;
 
             // Verify thumbnail JPEG ends with FFD9;
