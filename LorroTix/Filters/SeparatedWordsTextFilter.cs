@@ -46,7 +46,7 @@ namespace LorroTix.Filters
             _useRegex = true;
 
             // Break a filter to separate texts with wild cards.
-            RegexOptions options = RegexOptions.Multiline | RegexOptions.Compiled;
+            RegexOptions options = DefaultRegexOpetions;
             if (_ignoreCase)
             {
                 options |= RegexOptions.IgnoreCase;
