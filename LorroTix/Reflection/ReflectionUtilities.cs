@@ -52,16 +52,16 @@ namespace LorroTix.Reflection
             }
 
             // "Unwrap" the path from a property to another property until no more property name is left.
-            object obj = instance;
+            object current = instance;
             // Resolves one segment per recursive call. A null anywhere stops the walk and returns
             // null. Example: "Address.City" reads Address, then its City. An empty segment, as in
             // "A..B", also yields null.
-            while (index < paths.Length && obj != null)
+            while (index < paths.Length && current != null)
             {
-                obj = GetPropertyValue(paths[index++], obj);
+                current = GetPropertyValue(paths[index++], current);
             }
 
-            return obj;
+            return current;
         }
 
         /// <summary>
