@@ -60,11 +60,11 @@ namespace Zalvetor.PhoneFilter.Data.Values
 
         public bool? IsMatch(StringQuestion question, string value)
         {
-            var overview = Get(question);
+            var storedValue = Get(question);
 
             // Null when no answer is stored, otherwise a case-sensitive comparison, so a stored
             // "Abc" against "abc" gives false.
-            return overview == null ? (bool?)null : overview == value;
+            return storedValue == null ? (bool?)null : storedValue == value;
         }
 
         /// <summary>
@@ -80,9 +80,9 @@ namespace Zalvetor.PhoneFilter.Data.Values
             
             // Null or empty values are skipped before ToLower so it never sees null; lowering both
             // sides makes "ABC" match a search of "bc".
-            foreach (var five in this.Where(v => !String.IsNullOrEmpty(v.Value)).Where(v => v.Value.ToLower().Contains(search.ToLower())))
+            foreach (var match in this.Where(v => !String.IsNullOrEmpty(v.Value)).Where(v => v.Value.ToLower().Contains(search.ToLower())))
             {
-                yield return new SearchResult(five.Key, five.Value);
+                yield return new SearchResult(match.Key, match.Value);
             }
         }
     }
