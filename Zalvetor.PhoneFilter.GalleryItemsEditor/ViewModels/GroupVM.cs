@@ -7,12 +7,12 @@ namespace Zalvetor.PhoneFilter.GalleryItemsEditor.ViewModels
 {
    public class GroupVM : BaseVM
    {
-      public GroupVM(QuestionGroup g)
+      public GroupVM(QuestionGroup group)
       {
-         Group = g;
+         Group = group;
 
          // Only gallery questions are wrapped; other question types in the group are skipped.
-         Items = g.OfType<GalleryQuestion>().Select(i => new QuestionVM(i)).ToList();
+         Items = group.OfType<GalleryQuestion>().Select(i => new QuestionVM(i)).ToList();
       }
 
       public QuestionGroup Group { get; set; }

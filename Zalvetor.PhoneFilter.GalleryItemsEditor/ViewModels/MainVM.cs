@@ -13,10 +13,10 @@ namespace Zalvetor.PhoneFilter.GalleryItemsEditor.ViewModels
 
       public MainVM()
       {
-         BuildCategories(new Questions());
+         BuildQuestions(new Questions());
       }
 
-      private void BuildCategories(QuestionContainer questions)
+      private void BuildQuestions(QuestionContainer questions)
       {
          var allQuestions = questions
              .SelectMany(c => c)
@@ -27,7 +27,7 @@ namespace Zalvetor.PhoneFilter.GalleryItemsEditor.ViewModels
 
          Questions = allQuestions;
 
-         // Filter's setter needs this view, so Filter must not be set before BuildCategories has
+         // Filter's setter needs this view, so Filter must not be set before BuildQuestions has
          // run.
          _collectionView = (ListCollectionView)CollectionViewSource.GetDefaultView(Questions);
          _collectionView.SortDescriptions.Add(new System.ComponentModel.SortDescription("Name", System.ComponentModel.ListSortDirection.Ascending));
