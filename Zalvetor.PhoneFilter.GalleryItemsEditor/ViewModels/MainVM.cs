@@ -18,14 +18,12 @@ namespace Zalvetor.PhoneFilter.GalleryItemsEditor.ViewModels
 
       private void BuildQuestions(QuestionContainer questions)
       {
-         var allQuestions = questions
+         Questions = questions
              .SelectMany(c => c)
              .SelectMany(g => g)
              .OfType<GalleryQuestion>()
              .Select((q) => new QuestionVM(q))
              .ToList();
-
-         Questions = allQuestions;
 
          // Filter's setter needs this view, so Filter must not be set before BuildQuestions has
          // run.

@@ -15,7 +15,7 @@ namespace Zalvetor.PhoneFilter.GalleryItemsEditor.ViewModels
       {
          Question = question;
 
-         Items = ((IEnumerable<GalleryItem>)question).Select(i => new ItemVM(i)).ToList();
+         Items = question.Select(i => new ItemVM(i)).ToList();
 
          _collectionView = (ListCollectionView)CollectionViewSource.GetDefaultView(Items);
          // Items are shown sorted by Name, whatever order they have in the question.
