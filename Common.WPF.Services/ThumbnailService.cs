@@ -567,13 +567,13 @@ namespace Common.WPF.Services
         /// <summary>
         ///     Creates a <see cref="BitmapImage" /> from a byte array
         /// </summary>
-        /// <param name="thumbStream"> The byte array </param>
+        /// <param name="thumbData"> The byte array </param>
         /// <returns></returns>
-        public static BitmapImage CreateBitmapImage(byte[] thumbStream)
+        public static BitmapImage CreateBitmapImage(byte[] thumbData)
         {
             using (var ms = new MemoryStream())
             {
-                ms.Write(thumbStream, 0, thumbStream.Length);
+                ms.Write(thumbData, 0, thumbData.Length);
                 return CreateBitmapImage(ms);
             }
         }
