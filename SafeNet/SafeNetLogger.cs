@@ -19,11 +19,11 @@ namespace SafeNet
 			{
 				if (_file == null)
 				{
-					string variable = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-					string s = variable + SafeNetProgramDataFolderPath;
-					if (!Directory.Exists(s))
-						Directory.CreateDirectory(s);
-					string path = Path.Combine(s, LogFileName);
+					string commonAppDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+					string logFolderPath = commonAppDataPath + SafeNetProgramDataFolderPath;
+					if (!Directory.Exists(logFolderPath))
+						Directory.CreateDirectory(logFolderPath);
+					string path = Path.Combine(logFolderPath, LogFileName);
 					_file = new StreamWriter(path, true);
 				}
 			}
@@ -35,13 +35,13 @@ namespace SafeNet
 
 		public static ISafeNetLogger Log { get { return LoggerInstance; } }
 
-		private void LogMessage(string message, string suffix)
+		private void LogMessage(string message, string level)
 		{
 			lock (_lockObject)
 			{
 				if (_file != null)
 				{
-					_file.WriteLine(string.Format("[{0}] {1}: {2} {3} ThreadId[{4}] ", DateTime.Now.ToString("dd-MM_HH:mm:ss.fff"), suffix,
+					_file.WriteLine(string.Format("[{0}] {1}: {2} {3} ThreadId[{4}] ", DateTime.Now.ToString("dd-MM_HH:mm:ss.fff"), level,
 					                              message, Environment.NewLine, Thread.CurrentThread.ManagedThreadId));
 					_file.Flush();
 				}
