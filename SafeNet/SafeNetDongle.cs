@@ -329,9 +329,9 @@ namespace SafeNet
 			{
 				// Count stays null when there is no session or the session's feature is not in
 				// SafeNetFeatures.
-				var sne = SafeNetFeatures.FirstOrDefault(f => f.FeatureId == _hasp.Feature.FeatureId.ToString());
-				if (sne != null)
-					loginCount = sne.LoginCount;
+				var feature = SafeNetFeatures.FirstOrDefault(f => f.FeatureId == _hasp.Feature.FeatureId.ToString());
+				if (feature != null)
+					loginCount = feature.LoginCount;
 			}
 
 			return String.Format("Id={0} Count={1}", Id, loginCount);
