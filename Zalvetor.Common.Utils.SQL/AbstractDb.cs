@@ -28,12 +28,12 @@ namespace Zalvetor.Common.Utils.SQL
 
         void BuildTables()
         {
-            foreach (var table in GetTableNames())
+            foreach (var tableName in GetTableNames())
             {
-                var t = new DbTable(table, this);
-                _tables.Add(t);
+                var table = new DbTable(tableName, this);
+                _tables.Add(table);
                 // Duplicate table names throw here, so GetTableNames must return unique names.
-                _tablesIndex.Add(t.Name, t);
+                _tablesIndex.Add(table.Name, table);
             }
         }
                 
