@@ -351,19 +351,19 @@ namespace Zalvetor.PhoneFilter.Client.ViewModels
         {
             try
             {
-                var logDir = LoggerService.LogPath;
-                var df = Path.GetDirectoryName(logDir);
+                var logPath = LoggerService.LogPath;
+                var logFolder = Path.GetDirectoryName(logPath);
 
                 // If the log path or its folder is empty, nothing is zipped and the user gets no
                 // message.
-                if (!string.IsNullOrEmpty(logDir) && !string.IsNullOrEmpty(df))
+                if (!string.IsNullOrEmpty(logPath) && !string.IsNullOrEmpty(logFolder))
                 {
                     // create a folder for the logs
                     var tempSubFolder1 = Path.Combine(_appTempFolder ?? "", Guid.NewGuid().ToString());
                     Directory.CreateDirectory(tempSubFolder1);
 
                     // copy the log files to that folder
-                    var logFiles = new DirectoryInfo(df).GetFiles();
+                    var logFiles = new DirectoryInfo(logFolder).GetFiles();
 
                     foreach (var logFile in logFiles)
                     {
