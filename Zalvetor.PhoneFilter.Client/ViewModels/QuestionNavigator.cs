@@ -67,15 +67,15 @@ namespace Zalvetor.PhoneFilter.Client.ViewModels
         private void SetupCategories(QuestionContainer container)
         {
             // Itarate over the categories in the container and create a corresponding QuestionCategoryVM for each
-            Categories = new List<QuestionCategoryVM>(container.Select(g => new QuestionCategoryVM(g)));
+            Categories = new List<QuestionCategoryVM>(container.Select(c => new QuestionCategoryVM(c)));
             // Apply a filter so that only categories of interest (searchable ones) are shown in the browse list
-            var vw = CollectionViewSource.GetDefaultView(Categories) as ListCollectionView;
+            var view = CollectionViewSource.GetDefaultView(Categories) as ListCollectionView;
             // The filter only hides categories in views bound to the default view. Categories
             // still holds hidden ones, so Groups and Questions include their groups and questions.
-            if (vw != null)
-                vw.Filter = o => !((QuestionCategoryVM) o).QuestionCategory.HideFromFiltering;
+            if (view != null)
+                view.Filter = o => !((QuestionCategoryVM) o).QuestionCategory.HideFromFiltering;
             // Create a flat list of all the groups in all the categories
-            Groups = Categories.SelectMany(g => g.Groups).ToList();
+            Groups = Categories.SelectMany(c => c.Groups).ToList();
             // Create a flat list of all the questions in all the groups
             Questions = Groups.SelectMany(g => g.Questions).ToList();
             // Create an index from IQuestion --> IQuestionVM
@@ -99,9 +99,9 @@ namespace Zalvetor.PhoneFilter.Client.ViewModels
             // Create an index from QuestionGroupVM --> QuestionCategoryVM
             _groupToCategory = new Dictionary<QuestionGroupVM, QuestionCategoryVM>();
             // Likewise, a group listed in several categories maps to the last of them.
-            foreach (var g in Categories)
-                foreach (var q in g.Groups)
-                    _groupToCategory[q] = g;
+            foreach (var c in Categories)
+                foreach (var g in c.Groups)
+                    _groupToCategory[g] = c;
         }
 
         /// <summary>
@@ -165,14 +165,14 @@ namespace Zalvetor.PhoneFilter.Client.ViewModels
                 if(q.Question == skipQuestion)
                     continue;
                 // Find the avialiable gallery items the question should show
-                var avi = new HashSet<GalleryItem>(_questionsFilter.GetAvailableItems(q.Question));
+                var availableItems = new HashSet<GalleryItem>(_questionsFilter.GetAvailableItems(q.Question));
                 // Update all gallery items to see if they are currently avialiable
                 // NOTE: The gallery items that are visible but not enabled are the ones the user is currently trying to filter out himself
                 foreach (var item in q.GalleryItems)
                 {
                     // The HashSet gives constant-time lookups instead of rescanning the available
                     // items for every gallery item.
-                    item.IsEnabled = avi.Contains(item.Item);
+                    item.IsEnabled = availableItems.Contains(item.Item);
                 }
                 // Refresh the question now that the availiability of the suggestions has changed
                 q.Refresh();
@@ -188,8 +188,8 @@ namespace Zalvetor.PhoneFilter.Client.ViewModels
         {
             // Next and Prev read the groups' IsEnabled, so they are raised only after all
             // categories are refreshed.
-            foreach (var q in Categories) 
-                q.Refresh();
+            foreach (var c in Categories) 
+                c.Refresh();
             // Refresh the next/prev states
             OnPropertyChanged("Next");
             OnPropertyChanged("Prev");
