@@ -27,8 +27,8 @@ namespace Zalvetor.PhoneFilter.Client.Utils
             {
                 // Blank lines are dropped and every line is trimmed, so "  a\n\n  b " becomes
                 // "a\nb".
-                var noTabs = found.Split(new[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
-                result = string.Join(newLine, noTabs.Select(s => s.Trim())).Trim();
+                var lines = found.Split(new[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
+                result = string.Join(newLine, lines.Select(s => s.Trim())).Trim();
             }
 
             return result;

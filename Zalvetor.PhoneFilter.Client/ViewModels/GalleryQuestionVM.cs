@@ -89,13 +89,13 @@ namespace Zalvetor.PhoneFilter.Client.ViewModels
 
         private void SetupGalleryItems()
         {
-            var l = Question.Select<GalleryItem, GalleryItemVM>(i => new GalleryItemVM(i,this));
+            var items = Question.Select<GalleryItem, GalleryItemVM>(i => new GalleryItemVM(i,this));
             // Position questions keep the question's own item order; every other question is
             // sorted by item name.
             if (!(Question is PositionQuestion))
-                l = l.OrderBy(i => i.Name);
+                items = items.OrderBy(i => i.Name);
 
-            GalleryItems = new ReadOnlyCollection<GalleryItemVM>(l.ToList());
+            GalleryItems = new ReadOnlyCollection<GalleryItemVM>(items.ToList());
         }
 
         #endregion 
@@ -174,10 +174,10 @@ namespace Zalvetor.PhoneFilter.Client.ViewModels
         {
             get
             {
-                var gq = this.Question as GalleryQuestion;
+                var galleryQuestion = this.Question as GalleryQuestion;
                 // Only a concrete GalleryQuestion can turn on splitting; any other question type
                 // returns false.
-                return (gq !=null) && gq.SplitAvailiable;
+                return (galleryQuestion !=null) && galleryQuestion.SplitAvailiable;
             }
         }
     }

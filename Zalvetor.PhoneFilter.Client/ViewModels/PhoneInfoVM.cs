@@ -128,10 +128,10 @@ namespace Zalvetor.PhoneFilter.Client.ViewModels
         /// </summary>
         private static T GetResource<T>(string keyName) where T : class
         {
-            var style = Application.Current.TryFindResource(keyName) as T;
-            if (style != null)
+            var resource = Application.Current.TryFindResource(keyName) as T;
+            if (resource != null)
             {
-                return style;
+                return resource;
             }
 
             if (typeof (T) == typeof (string))
