@@ -39,8 +39,7 @@ namespace Zalvetor.PhoneFilter.Client.ViewModels
 
         private void SetupGroups()
         {
-            var l = QuestionCategory.Select(GetQuestionGroup).ToList();
-            Groups = new ReadOnlyCollection<QuestionGroupVM>(l);
+            Groups = new ReadOnlyCollection<QuestionGroupVM>(QuestionCategory.Select(GetQuestionGroup).ToList());
 
         }
 

@@ -90,10 +90,9 @@ namespace Zalvetor.PhoneFilter.Client.Views
             {
                 //get HWND reference
                 var hwnd = new WindowInteropHelper(this).Handle;
-                var maybeHwndSource = HwndSource.FromHwnd(hwnd);
+                var hwndSource = HwndSource.FromHwnd(hwnd);
                 // FromHwnd returns null when no HwndSource owns the handle.
-                if (maybeHwndSource == null) return; //abort if null
-                var hwndSource = maybeHwndSource;
+                if (hwndSource == null) return; //abort if null
 
                 //allow Aero to extend frame (a.k.a. background)
                 if (hwndSource.CompositionTarget == null) return; //abort if null
