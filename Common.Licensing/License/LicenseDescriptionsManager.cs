@@ -153,7 +153,7 @@ namespace Common.Licensing.License
             // existing features.
             if (license.SubLicenses.Count > 0)
             {
-                var wo = Resources.ResourceService.GetString("LIC_NoExtraFeatures");
+                var noExtraFeatures = Resources.ResourceService.GetString("LIC_NoExtraFeatures");
                 foreach (var sublicense in license.SubLicenses)
                 {
                     var sublicenseDesc = GetProductDescription(sublicense.Product);
@@ -169,9 +169,9 @@ namespace Common.Licensing.License
                         {
                             // When shownToUser is false these strings can be null, and Contains on
                             // a null current value throws.
-                            if (currentFeaturesString != wo)
+                            if (currentFeaturesString != noExtraFeatures)
                             {
-                                if (currentFeaturesForLicense.Contains(wo))
+                                if (currentFeaturesForLicense.Contains(noExtraFeatures))
                                 {
                                     features[sublicenseDesc] = currentFeaturesString;
                                 }
@@ -219,7 +219,7 @@ namespace Common.Licensing.License
             var subLicensesForId = license.SubLicenses.Where(sl => sl.Id == license.Id);
             if(subLicensesForId.Any())
             {
-                var wo = Resources.ResourceService.GetString("LIC_NoExtraFeatures");
+                var noExtraFeatures = Resources.ResourceService.GetString("LIC_NoExtraFeatures");
                 foreach (var sublicense in subLicensesForId)
                 {
                     var sublicenseDesc = GetProductDescription(sublicense.Product);
@@ -232,9 +232,9 @@ namespace Common.Licensing.License
                     string currentFeaturesForLicense;
                     if (features.TryGetValue(sublicenseDesc, out currentFeaturesForLicense))
                     {
-                        if (currentFeaturesString != wo)
+                        if (currentFeaturesString != noExtraFeatures)
                         {
-                            if (currentFeaturesForLicense.Contains(wo))
+                            if (currentFeaturesForLicense.Contains(noExtraFeatures))
                             {
                                 features[sublicenseDesc] = currentFeaturesString;
                             }

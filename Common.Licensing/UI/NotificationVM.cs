@@ -401,9 +401,9 @@ namespace Common.Licensing.UI
             }
 
             
-            string expireNotificationTemplate = result.ToString().TrimEnd(new char[]{',', ' '});
-            LicenseString = ResourceService.GetString(expireNotificationTemplate.Contains(",") ? "LIC_Licenses" : "LIC_License");
-            return expireNotificationTemplate;
+            string productNames = result.ToString().TrimEnd(new char[]{',', ' '});
+            LicenseString = ResourceService.GetString(productNames.Contains(",") ? "LIC_Licenses" : "LIC_License");
+            return productNames;
         }
         #endregion methods
     }

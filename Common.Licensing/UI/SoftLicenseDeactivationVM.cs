@@ -279,11 +279,11 @@ namespace Common.Licensing.UI
         {
             try
             {
-                byte[] b64encodedMessage = LicenseService.Instance.DeactivateV2SoftwareLicense();
+                byte[] deactivationCode = LicenseService.Instance.DeactivateV2SoftwareLicense();
                 using (FileStream fileStream = new FileStream(_deactivationConfirmationFilePath, FileMode.Create))
                 {
                     StreamWriter sw = new StreamWriter(fileStream);
-                    sw.WriteLine(Base32.Encode(b64encodedMessage));
+                    sw.WriteLine(Base32.Encode(deactivationCode));
                     sw.Flush();
                     fileStream.Close();
                 }
@@ -291,7 +291,7 @@ namespace Common.Licensing.UI
                 // Backup copy to safe folder
                 try
                 {
-                    string fileContent = Base32.Encode(b64encodedMessage);
+                    string fileContent = Base32.Encode(deactivationCode);
                     File.WriteAllText(Path.Combine(LicenseService.Instance.LicensingPath, _deactivationConfirmationFileName),
                         fileContent);
                 }
@@ -337,11 +337,11 @@ namespace Common.Licensing.UI
             {
                 try
                 {
-                    byte[] deactivationRequest = LicenseService.Instance.DeactivateSoftwareLicense(fileDialog.FileName);
+                    byte[] deactivationConfirmation = LicenseService.Instance.DeactivateSoftwareLicense(fileDialog.FileName);
                     // FileMode.Create overwrites any earlier confirmation for this computer.
                     using (FileStream fileStream = new FileStream(_deactivationConfirmationFilePath, FileMode.Create))
                     {
-                        fileStream.Write(deactivationRequest, 0, deactivationRequest.Length);
+                        fileStream.Write(deactivationConfirmation, 0, deactivationConfirmation.Length);
                         fileStream.Close();
                     }
 

@@ -21,8 +21,8 @@ namespace Common.Licensing.UI.Converters
             {
                 return null;
             }
-            var obj = value as Enum;
-            return ResourceService.GetString(obj, true, null);
+            var enumValue = value as Enum;
+            return ResourceService.GetString(enumValue, true, null);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

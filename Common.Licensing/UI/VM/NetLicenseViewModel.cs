@@ -237,12 +237,12 @@ namespace Common.Licensing.UI.VM
                     {
                         if (d.Licenses.Any(l => l.Product == this._product))
                         {
-                            var dialog = new NetDongleLicenseItemViewModel(d, this._product);                            
+                            var licenseItem = new NetDongleLicenseItemViewModel(d, this._product);                            
                             // Selects the row that matches the active license, or none when no
                             // license is active.
-                            dialog.IsSelected = dialog.Id == activeId;
+                            licenseItem.IsSelected = licenseItem.Id == activeId;
 
-                            Licenses.Add(dialog);
+                            Licenses.Add(licenseItem);
                         }
                     }
                 }
