@@ -389,7 +389,7 @@ namespace Common.Licensing.UI
                     //Special case for Physical Analyzer
                     if (current.Features.HasFlag(PAFeatures.PA_PhysicalFunctionality)) 
                     {
-                        result.AppendFormat("{0}, ", ResourceService.GetString((Enum)current.Product, true, (CultureInfo)null));
+                        result.AppendFormat("{0}, ", ResourceService.GetString(current.Product, true, null));
                     }
 
                     result.Append(LicenseDescriptionsManager.GetFeaturesDescription(current, true) + ", ");
