@@ -1635,8 +1635,8 @@ namespace Common.Licensing
 		private void InvokeLicenseChangedEvents()
 		{
 			_licenseChangedEventReferences.RemoveAll((WeakReference r) => !r.IsAlive);
-			var array = _licenseChangedEventReferences.ToArray();
-			foreach (var weakReference in array)
+			var references = _licenseChangedEventReferences.ToArray();
+			foreach (var weakReference in references)
 			{
 				if (weakReference.IsAlive)
 				{
