@@ -36,11 +36,11 @@ namespace Zalvetor.Common.UI.WPF.Views.TreeView
         protected override void StartListening(object source)
         {
             var ctrl = source as Control;
-            var tp = ctrl.GetType();
-            var events = tp.GetEvent(_EventName);
-            if (events != null)
+            var controlType = ctrl.GetType();
+            var eventInfo = controlType.GetEvent(_EventName);
+            if (eventInfo != null)
             {
-                events.AddEventHandler(source, new MouseButtonEventHandler(OnMouseEvent));
+                eventInfo.AddEventHandler(source, new MouseButtonEventHandler(OnMouseEvent));
             }
         }
         /// <summary>
@@ -50,11 +50,11 @@ namespace Zalvetor.Common.UI.WPF.Views.TreeView
         protected override void StopListening(object source)
         {
             var ctrl = source as Control;
-            var tp = ctrl.GetType();
-            var events = tp.GetEvent(_EventName);
-            if (events != null)
+            var controlType = ctrl.GetType();
+            var eventInfo = controlType.GetEvent(_EventName);
+            if (eventInfo != null)
             {
-                events.RemoveEventHandler(source, new MouseButtonEventHandler(OnMouseEvent));
+                eventInfo.RemoveEventHandler(source, new MouseButtonEventHandler(OnMouseEvent));
             }
         }
         // Normally you can do massage the event details like StringOfEvent, or using EventArgs

@@ -36,11 +36,11 @@ namespace Zalvetor.Common.UI.WPF.Views.TreeView
         protected override void StartListening(object source)
         {
             var ctrl = source as Control;
-            var tp = ctrl.GetType();
-            var events = tp.GetEvent(_EventName);
-            if (events != null)
+            var controlType = ctrl.GetType();
+            var eventInfo = controlType.GetEvent(_EventName);
+            if (eventInfo != null)
             {
-                events.AddEventHandler(source, new MouseEventHandler(OnMouseEvent));
+                eventInfo.AddEventHandler(source, new MouseEventHandler(OnMouseEvent));
             }
         }
         /// <summary>
@@ -50,11 +50,11 @@ namespace Zalvetor.Common.UI.WPF.Views.TreeView
         protected override void StopListening(object source)
         {
             var ctrl = source as Control;
-            var tp = ctrl.GetType();
-            var events = tp.GetEvent(_EventName);
-            if (events != null)
+            var controlType = ctrl.GetType();
+            var eventInfo = controlType.GetEvent(_EventName);
+            if (eventInfo != null)
             {
-                events.RemoveEventHandler(source, new MouseEventHandler(OnMouseEvent));
+                eventInfo.RemoveEventHandler(source, new MouseEventHandler(OnMouseEvent));
             }
         }
         // Normally you can do massage the event details like StringOfEvent, or using EventArgs
