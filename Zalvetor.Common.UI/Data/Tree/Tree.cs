@@ -97,27 +97,27 @@ namespace Zalvetor.Common.UI.Data.Tree
         {
             add
             {
-                NotifyCollectionChangedEventHandler handler2;
+                NotifyCollectionChangedEventHandler original;
                 NotifyCollectionChangedEventHandler collectionChanged = CollectionChangedHandeler;
                 do
                 {
-                    handler2 = collectionChanged;
-                    NotifyCollectionChangedEventHandler handler3 = (NotifyCollectionChangedEventHandler)Delegate.Combine(handler2, value);
-                    collectionChanged = System.Threading.Interlocked.CompareExchange<NotifyCollectionChangedEventHandler>(ref this.CollectionChangedHandeler, handler3, handler2);
+                    original = collectionChanged;
+                    NotifyCollectionChangedEventHandler combined = (NotifyCollectionChangedEventHandler)Delegate.Combine(original, value);
+                    collectionChanged = System.Threading.Interlocked.CompareExchange<NotifyCollectionChangedEventHandler>(ref this.CollectionChangedHandeler, combined, original);
                 }
-                while (collectionChanged != handler2);
+                while (collectionChanged != original);
             }
             remove
             {
-                NotifyCollectionChangedEventHandler handler2;
+                NotifyCollectionChangedEventHandler original;
                 NotifyCollectionChangedEventHandler collectionChanged = CollectionChangedHandeler;
                 do
                 {
-                    handler2 = collectionChanged;
-                    NotifyCollectionChangedEventHandler handler3 = (NotifyCollectionChangedEventHandler)Delegate.Remove(handler2, value);
-                    collectionChanged = System.Threading.Interlocked.CompareExchange<NotifyCollectionChangedEventHandler>(ref this.CollectionChangedHandeler, handler3, handler2);
+                    original = collectionChanged;
+                    NotifyCollectionChangedEventHandler remaining = (NotifyCollectionChangedEventHandler)Delegate.Remove(original, value);
+                    collectionChanged = System.Threading.Interlocked.CompareExchange<NotifyCollectionChangedEventHandler>(ref this.CollectionChangedHandeler, remaining, original);
                 }
-                while (collectionChanged != handler2);
+                while (collectionChanged != original);
 
             }
 

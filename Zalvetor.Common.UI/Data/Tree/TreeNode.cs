@@ -14,8 +14,8 @@ namespace Zalvetor.Common.UI.Data.Tree
     {
         // Default event handlers. This prevents having to use
         // null check when notyfing.
-        public event NotifyCollectionChangedEventHandler CollectionChanged = (param0, param1) => { };
-        public event PropertyChangedEventHandler PropertyChanged = (param0, param1) => { };
+        public event NotifyCollectionChangedEventHandler CollectionChanged = (sender, e) => { };
+        public event PropertyChangedEventHandler PropertyChanged = (sender, e) => { };
 
         /// <summary>
         /// Every constructor runs Init, which replaces this collection.
