@@ -216,17 +216,17 @@ namespace Zalvetor.Common.UI.Data.ObjectManager
 
             lock (_KeyToSingletonObject)
             {
-                object obj;
-                if (_KeyToSingletonObject.TryGetValue(Key, out obj))
+                object singletonObject;
+                if (_KeyToSingletonObject.TryGetValue(Key, out singletonObject))
                 {
-                    returnedObject = obj as T;
+                    returnedObject = singletonObject as T;
                 }
                 else
                 {
                     Type t = typeof (T);
-                    obj = Activator.CreateInstance(t);
-                    _KeyToSingletonObject.Add(Key, obj);
-                    returnedObject = obj as T;
+                    singletonObject = Activator.CreateInstance(t);
+                    _KeyToSingletonObject.Add(Key, singletonObject);
+                    returnedObject = singletonObject as T;
                 }
             }
 

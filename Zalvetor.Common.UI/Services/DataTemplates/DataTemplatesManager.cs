@@ -53,11 +53,11 @@ namespace Zalvetor.Common.UI.Services.DataTemplates
         /// </summary>
         public DataTemplate GetTemplate(Type key1, Type key2)
         {
-            Dictionary<Type, DataTemplate> temps;
-            DataTemplate temp;
-            if (_Key1ToTemplatesDictrionary.TryGetValue(key1, out temps) && temps.TryGetValue(key2, out temp))
+            Dictionary<Type, DataTemplate> templates;
+            DataTemplate template;
+            if (_Key1ToTemplatesDictrionary.TryGetValue(key1, out templates) && templates.TryGetValue(key2, out template))
             {
-                return temp;
+                return template;
             }
             return null;
         }
