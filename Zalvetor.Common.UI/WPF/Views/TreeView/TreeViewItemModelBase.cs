@@ -22,7 +22,7 @@ namespace Zalvetor.Common.UI.WPF.Views.TreeView
             new UIPropertyMetadata(null));
         public object Tag
         {
-            get { return (object)GetValue(TagProperty); }
+            get { return GetValue(TagProperty); }
             set { SetValue(TagProperty, value); }
         }
         #endregion
