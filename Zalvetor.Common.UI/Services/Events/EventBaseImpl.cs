@@ -143,9 +143,8 @@ namespace Zalvetor.Common.UI.Services.Events
             IEventSubscription eventSubscription;
             lock (Subscriptions)
             {
-                EventSubscription<TPayload> genericEventSubscription =
+                eventSubscription =
                     Subscriptions.Cast<EventSubscription<TPayload>>().FirstOrDefault(evt => evt.Action == subscriber);
-                eventSubscription = genericEventSubscription;
 
                 if (eventSubscription != null)
                 {
@@ -165,9 +164,8 @@ namespace Zalvetor.Common.UI.Services.Events
             IEventSubscription eventSubscription;
             lock (this.Subscriptions)
             {
-                EventSubscription<TPayload> genericEventSubscription =
+                eventSubscription =
                     Subscriptions.Cast<EventSubscription<TPayload>>().FirstOrDefault(evt => evt.Action == subscriber);
-                eventSubscription = genericEventSubscription;
             }
             return (eventSubscription != null);
         }
