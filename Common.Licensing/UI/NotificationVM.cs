@@ -5,7 +5,6 @@ using System.Windows;
 using System.Linq;
 using System.Text;
 using Common.Licensing.License;
-using System.Globalization;
 using Common.Licensing.License.Features;
 using Common.Licensing.Notification;
 using Zalvetor.Common.Services.Infrastructure.Enums;
